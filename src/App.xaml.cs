@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 
 namespace Vibro22
@@ -7,5 +8,10 @@ namespace Vibro22
     /// </summary>
     public partial class App : Application
     {
+        [STAThread]
+        public static void Main()
+        {
+            new App().Run(new MainWindow());
+        }
     }
 }

@@ -6,7 +6,6 @@ using System.IO.Ports;
 using System.Globalization;
 using System.IO;
 using System.Text;
-using FolderSelect;
 using Microsoft.Win32;
 using Excel = Microsoft.Office.Interop.Excel;
 using System.Reflection;
