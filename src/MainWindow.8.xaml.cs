@@ -5,6 +5,7 @@ using System.Windows.Media;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Interop;
 
 namespace Vibro22
@@ -238,10 +239,10 @@ namespace Vibro22
             lableSamplingRate = Add(leftPanel, new Label());
             lableRecordingTime = Add(leftPanel, new Label());
             labelStackLoop = Add(leftPanel, new Label());
-            comboBoxCorrelationChannel = Add(leftPanel, new ComboBox());
-            comboPreview = Add(leftPanel, new ComboBox());
-            comboStackSource = Add(leftPanel, new ComboBox());
-            comboSEG2Store = Add(leftPanel, new ComboBox());
+            comboBoxCorrelationChannel = Add(leftPanel, new ComboBox { Items = { "Channel 1", "Channel 2", "Channel 3", "Channel 4" }, SelectedIndex = 0 });
+            comboPreview = Add(leftPanel, new ComboBox { Items = { "Traces", "Snapshot", "Correlation" }, SelectedIndex = 0 });
+            comboStackSource = Add(leftPanel, new ComboBox { Items = { "Traces", "Stack", "Correlation" }, SelectedIndex = 0 });
+            comboSEG2Store = Add(leftPanel, new ComboBox { Items = { "Traces", "Stack", "Correlation", "Correlation and traces" }, SelectedIndex = 0 });
             buttonStart = Add(leftPanel, NewButton("Start", ButtonStart_Click));
             buttonPreview = Add(leftPanel, NewButton("Preview", ButtonPreview_Click));
             buttonDoStack = Add(leftPanel, NewButton("Stack", ButtonDoStack_Click));
@@ -314,7 +315,7 @@ namespace Vibro22
             labelSweepSamples = Add(settingsPanel, new Label());
             labelListeningSamples = Add(settingsPanel, new Label());
             labelSweepLagMs = Add(settingsPanel, new Label());
-            comboSampleRate = Add(settingsPanel, new ComboBox());
+            comboSampleRate = Add(settingsPanel, new ComboBox { Items = { "250", "500", "1000", "2000", "4000", "8000", "16000", "48000" } });
             comboSampleRate.DropDownClosed += ComboSampleRate_DropDownClosed;
             comboSettings = Add(settingsPanel, new ComboBox());
             comboSettings.DropDownClosed += ComboSettings_DropDownClosed;
@@ -328,7 +329,7 @@ namespace Vibro22
             buttonDefault = Add(settingsPanel, NewButton("Default", ButtonDefault_Click));
             checkBoxOffset = Add(settingsPanel, new CheckBox { Content = "Offset" });
             checkBoxRepeatSettings = Add(settingsPanel, new CheckBox { Content = "Repeat settings" });
-            comboBoxNumberOffsetSamples = Add(settingsPanel, new ComboBox());
+            comboBoxNumberOffsetSamples = Add(settingsPanel, new ComboBox { Items = { "500", "1000", "2000", "4000" } });
 
             // quality
             tabQuality = new TabItem();
@@ -339,10 +340,10 @@ namespace Vibro22
             checkUseChecksum = Add(qualityPanel, new CheckBox { Content = "Use checksum" });
             checkUseChecksum.Checked += CheckUseChecksum_Checked;
             checkUseChecksum.Unchecked += CheckUseChecksum_Unchecked;
-            checkOverwrite = Add(qualityPanel, new CheckBox { Content = "Overwrite" });
+            checkOverwrite = Add(qualityPanel, new CheckBox { Content = "Prevent overwrite" });
             checkOverwrite.Checked += CheckOverwrite_Checked;
             checkOverwrite.Unchecked += CheckOverwrite_Unchecked;
-            comboBoxReadTolerance = Add(qualityPanel, new ComboBox());
+            comboBoxReadTolerance = Add(qualityPanel, new ComboBox { Items = { "10 ms", "20 ms", "50 ms", "100 ms", "200 ms" } });
             checkBoxSoundTrigger = Add(qualityPanel, new CheckBox { Content = "Sound on trigger" });
             checkBoxSoundReady = Add(qualityPanel, new CheckBox { Content = "Sound when ready" });
             checkBoxSoundError = Add(qualityPanel, new CheckBox { Content = "Sound on error" });
@@ -407,7 +408,7 @@ namespace Vibro22
             textBoxSizeOfDescriptorBlock = Add(filesPanel, new TextBox());
             textBoxBytesInDataBlock = Add(filesPanel, new TextBox());
             textBoxSamplesInDataBlock = Add(filesPanel, new TextBox());
-            comboBox1 = Add(filesPanel, new ComboBox());
+            comboBox1 = Add(filesPanel, new ComboBox { Items = { "32 bit integer", "32 bit float" }, SelectedIndex = 1 });
             textBoxTraceType = Add(filesPanel, new TextBox());
             textBoxSampleInterval = Add(filesPanel, new TextBox());
             textBoxRecordNumber = Add(filesPanel, new TextBox());
@@ -429,40 +430,29 @@ namespace Vibro22
             buttonStop = Add(clampingPanel, NewButton("Stop", ButtonStop_Click));
             buttonPressOn = Add(clampingPanel, NewButton("Press on", ButtonPressOn_Click));
             buttonRelease = Add(clampingPanel, NewButton("Release", ButtonRelease_Click));
-            sliderPressOnCurrent = Add(clampingPanel, new Slider());
+            sliderPressOnCurrent = Add(clampingPanel, new Slider { Maximum = 1000, TickFrequency = 1, IsSnapToTickEnabled = true });
             labelPressOnCurrent = Add(clampingPanel, new Label());
-            sliderReleaseCurrent = Add(clampingPanel, new Slider());
+            labelPressOnCurrent.SetBinding(ContentProperty, new Binding("Value") { Source = sliderPressOnCurrent });
+            sliderReleaseCurrent = Add(clampingPanel, new Slider { Maximum = 1000, TickFrequency = 1, IsSnapToTickEnabled = true });
             labelReleaseCurrent = Add(clampingPanel, new Label());
+            labelReleaseCurrent.SetBinding(ContentProperty, new Binding("Value") { Source = sliderReleaseCurrent });
             progressBarMotorCurrent = Add(clampingPanel, new ProgressBar { Height = 16 });
             labelMotorCurrent = Add(clampingPanel, new Label());
-            sliderReleaseAngle = Add(clampingPanel, new Slider());
+            sliderReleaseAngle = Add(clampingPanel, new Slider { Maximum = 90, TickFrequency = 1, IsSnapToTickEnabled = true });
             labelSliderReleaseAngle = Add(clampingPanel, new Label());
-            sliderPressOnAngle = Add(clampingPanel, new Slider());
+            labelSliderReleaseAngle.SetBinding(ContentProperty, new Binding("Value") { Source = sliderReleaseAngle });
+            sliderPressOnAngle = Add(clampingPanel, new Slider { Maximum = 90, TickFrequency = 1, IsSnapToTickEnabled = true });
             labelNewtonSet = Add(clampingPanel, new Label());
             labelNewtonActuell = Add(clampingPanel, new Label());
             labelSliderPressOnAngle = Add(clampingPanel, new Label());
+            labelSliderPressOnAngle.SetBinding(ContentProperty, new Binding("Value") { Source = sliderPressOnAngle });
             buttonRelaxArmAngle = Add(clampingPanel, NewButton("Relax arm", ButtonRelaxArmAngle_Click));
-            sliderAngle = Add(clampingPanel, new Slider());
+            sliderAngle = Add(clampingPanel, new Slider { Maximum = 90, TickFrequency = 1, IsSnapToTickEnabled = true });
             buttonGetArmAngle = Add(clampingPanel, NewButton("Get arm angle", ButtonGetArmAngle_Click));
             labelGetAngle = Add(clampingPanel, new Label());
             checkBoxWatchArmAngleLive = Add(clampingPanel, new CheckBox { Content = "Watch arm angle" });
             labelRunningTime = Add(clampingPanel, new Label());
             labelReason = Add(clampingPanel, new Label());
-
-            // live display
-            StackPanel livePanel = AddTab(tabControl1, new TabItem(), "Live");
-            canvasDisplayLive = Add(livePanel, new Canvas { Height = 300 });
-            imageDisplayLive = new Image();
-            canvasDisplayLive.Children.Add(imageDisplayLive);
-            comboBoxLiveUnit = Add(livePanel, new ComboBox());
-            comboBoxLiveUnit.DropDownClosed += ComboBoxLiveUnit_DropDownClosed;
-            comboBoxLiveSamples = Add(livePanel, new ComboBox());
-            comboBoxLiveComponent = Add(livePanel, new ComboBox());
-            comboBoxLiveGain = Add(livePanel, new ComboBox());
-            comboBoxLiveStride = Add(livePanel, new ComboBox());
-            toggleLiveDisplay = Add(livePanel, new ToggleButton { Content = "Live" });
-            toggleLiveDisplay.Checked += ToggleLiveDisplay_Checked;
-            toggleLiveDisplay.Unchecked += ToggleLiveDisplay_Unchecked;
 
             // traces
             tabItemTraces = new TabItem();
@@ -497,7 +487,7 @@ namespace Vibro22
             StackPanel stackPanel = new StackPanel();
             gridGroupStack.Children.Add(stackPanel);
             textBoxMaxNumberOfStacks = Add(stackPanel, new TextBox());
-            textBoxStackNumber = Add(stackPanel, new TextBox());
+            textBoxStackNumber = Add(stackPanel, new TextBox { Text = "1" });
             buttonStackCounterIncrement = Add(stackPanel, NewButton("+", ButtonStackCounterIncrement_Click));
             buttonStackCounterDecrement = Add(stackPanel, NewButton("-", ButtonStackCounterDecrement_Click));
             buttonClearStack = Add(stackPanel, NewButton("Clear stack", ButtonClearStack_Click));
@@ -537,10 +527,10 @@ namespace Vibro22
             RadioCC2 = Add(vibroPanel, new RadioButton { Content = "CC2" });
             comboBoxReferenceSweepUnit = Add(vibroPanel, new ComboBox());
             comboBoxReferenceSweepUnit.DropDownClosed += ComboBoxReferenceSweepUnit_DropDownClosed;
-            comboBoxReferenceSweepChannel = Add(vibroPanel, new ComboBox());
+            comboBoxReferenceSweepChannel = Add(vibroPanel, new ComboBox { Items = { "Channel 1", "Channel 2", "Channel 3", "Channel 4" } });
             comboBoxDownloadUnit = Add(vibroPanel, new ComboBox());
             comboBoxDownloadUnit.DropDownClosed += ComboBoxDownloadUnit_DropDownClosed;
-            comboBoxDownloadSweepNumber = Add(vibroPanel, new ComboBox());
+            comboBoxDownloadSweepNumber = Add(vibroPanel, new ComboBox { Items = { "Sweep 1", "Sweep 2", "Sweep 3", "Sweep 4" }, SelectedIndex = 0 });
             buttonUploadSweep = Add(vibroPanel, NewButton("Upload sweep", ButtonUploadSweep_Click));
             checkSendSweepEach = Add(vibroPanel, new CheckBox { Content = "Send sweep each time" });
             checkUploadSweepPackets = Add(vibroPanel, new CheckBox { Content = "Upload in packets" });
@@ -553,7 +543,7 @@ namespace Vibro22
             labelCorrLag = Add(vibroPanel, new Label());
             comboBoxCorrelationUnit = Add(vibroPanel, new ComboBox());
             comboBoxCorrelationUnit.DropDownClosed += ComboBoxCorrelationUnit_DropDownClosed;
-            comboBoxCorrelationTrace = Add(vibroPanel, new ComboBox());
+            comboBoxCorrelationTrace = Add(vibroPanel, new ComboBox { Items = { "Trace", "Stack", "Correl." }, SelectedIndex = 0 });
             buttonCorrelate = Add(vibroPanel, NewButton("Correlate", ButtonCorrelate_Click));
             textBoxMoveUpTime = Add(vibroPanel, new TextBox());
             checkRemoteStart = Add(vibroPanel, new CheckBox { Content = "Remote start" });
@@ -565,28 +555,6 @@ namespace Vibro22
             labelCorrAmplitude2 = Add(vibroPanel, new Label());
             imageCorr = new Image();
             scrollCorr = Add(vibroPanel, new ScrollViewer { Content = imageCorr, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto });
-
-            // signal trigger
-            StackPanel triggerPanel = AddTab(tabControl1, new TabItem(), "Trigger");
-            comboSignalTriggerUnit = Add(triggerPanel, new ComboBox());
-            comboSignalTriggerUnit.DropDownClosed += ComboSignalTriggerUnit_DropDownClosed;
-            comboBoxSignalTriggerChannel = Add(triggerPanel, new ComboBox());
-            sliderSignalTriggerValue = Add(triggerPanel, new Slider());
-            buttonSignalTrigger = Add(triggerPanel, NewButton("Signal trigger", ButtonSignalTrigger_Click));
-
-            // compass
-            StackPanel compassPanel = AddTab(tabControl1, new TabItem(), "Compass");
-            buttonEnterCalibration = Add(compassPanel, NewButton("Enter calibration", ButtonEnterCalibration_Click));
-            labelCalibrationTime = Add(compassPanel, new Label());
-            buttonExitCalibration = Add(compassPanel, NewButton("Exit calibration", ButtonExitCalibration_Click));
-            buttonHeading = Add(compassPanel, NewButton("Heading", ButtonHeading_Click));
-            checkBoxGetHeadingContinuous = Add(compassPanel, new CheckBox { Content = "Continuous" });
-            Canvas compassCanvas = Add(compassPanel, new Canvas { Width = 200, Height = 200 });
-            labelHeading90 = new Label();
-            compassCanvas.Children.Add(labelHeading90);
-            lineNordZeiger = new System.Windows.Shapes.Line { X1 = 100, Y1 = 100, X2 = 100, Y2 = 10, Stroke = Brushes.Red, StrokeThickness = 2 };
-            compassCanvas.Children.Add(lineNordZeiger);
-            textBoxHeading = Add(compassPanel, new TextBox());
 
             // depth
             StackPanel depthPanel = AddTab(tabControl1, new TabItem(), "Depth");
@@ -608,6 +576,70 @@ namespace Vibro22
             labelEncoderPulses = Add(depthPanel, new Label());
             checkUpDownCounter = Add(depthPanel, new CheckBox { Content = "Up/down counter" });
 
+            // history
+            StackPanel historyPanel = AddTab(tabControl1, new TabItem(), "History");
+            buttonStoreHistoryImage = Add(historyPanel, NewButton("Store image", ButtonStoreHistoryImage_Click));
+            comboBoxTraceNumberInHistoryFiles = Add(historyPanel, new ComboBox { IsEnabled = false });
+            comboBoxTraceNumberInHistoryFiles.DropDownClosed += ComboBoxTraceNumberInHistoryFiles_DropDownClosed;
+            checkBoxTrunkateHistory = Add(historyPanel, new CheckBox { Content = "Truncate" });
+            checkBoxOverwiteHistory = Add(historyPanel, new CheckBox { Content = "Overwrite" });
+            checkBoxZoomHistory = Add(historyPanel, new CheckBox { Content = "Zoom" });
+            checkBoxAutoUpdateHistory = Add(historyPanel, new CheckBox { Content = "Auto update", IsEnabled = false });
+            textBoxHistoryPath = Add(historyPanel, new TextBox());
+            buttonHistoryFolder = Add(historyPanel, NewButton("...", ButtonHistoryFolder_Click));
+            textBoxHistoryNumberChecked = Add(historyPanel, new TextBox());
+            labelNumberFilesInFolder = Add(historyPanel, new Label());
+            textBoxHistoryFiles2Check = Add(historyPanel, new TextBox());
+            textBoxHistoryWiggleWidth = Add(historyPanel, new TextBox());
+            textBoxHistoryWiggleDistance = Add(historyPanel, new TextBox());
+            buttonGetHistoryFiles = Add(historyPanel, NewButton("Get files", ButtonGetHistoryFiles_Click));
+            buttonGetHistoryFiles.IsEnabled = false;
+            listBoxHistoryFiles = Add(historyPanel, new ListBox());
+            listBoxHistoryFiles.MouseRightButtonDown += ListBoxHistoryFiles_MouseRightButtonDown;
+            buttonUpdateHistory = Add(historyPanel, NewButton("Update", ButtonUpdateHistory_Click));
+            buttonUpdateHistory.IsEnabled = false;
+            buttonShowHistory = Add(historyPanel, NewButton("Show", ButtonShowHistory_Click));
+            buttonShowHistory.IsEnabled = false;
+            imageHistory = new Image();
+            scrollHistory = Add(historyPanel, new ScrollViewer { Content = imageHistory, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto });
+
+            // live display
+            StackPanel livePanel = AddTab(tabControl1, new TabItem(), "Live");
+            canvasDisplayLive = Add(livePanel, new Canvas { Height = 300 });
+            imageDisplayLive = new Image();
+            canvasDisplayLive.Children.Add(imageDisplayLive);
+            comboBoxLiveUnit = Add(livePanel, new ComboBox());
+            comboBoxLiveUnit.DropDownClosed += ComboBoxLiveUnit_DropDownClosed;
+            comboBoxLiveSamples = Add(livePanel, new ComboBox { Items = { "100 samples", "200 samples", "500 samples", "1000 samples" }, SelectedIndex = 0 });
+            comboBoxLiveComponent = Add(livePanel, new ComboBox { Items = { "X 1", "Y 2", "Z 3", "H 4" }, SelectedIndex = 0 });
+            comboBoxLiveGain = Add(livePanel, new ComboBox { Items = { "Gain 1", "Gain 10", "Gain 100", "Gain 1000" }, SelectedIndex = 0 });
+            comboBoxLiveStride = Add(livePanel, new ComboBox { Items = { "Stride 1", "Stride 2", "Stride 5", "Stride 10" }, SelectedIndex = 0 });
+            toggleLiveDisplay = Add(livePanel, new ToggleButton { Content = "Live" });
+            toggleLiveDisplay.Checked += ToggleLiveDisplay_Checked;
+            toggleLiveDisplay.Unchecked += ToggleLiveDisplay_Unchecked;
+
+            // signal trigger
+            StackPanel triggerPanel = AddTab(tabControl1, new TabItem(), "Trigger");
+            comboSignalTriggerUnit = Add(triggerPanel, new ComboBox());
+            comboSignalTriggerUnit.DropDownClosed += ComboSignalTriggerUnit_DropDownClosed;
+            comboBoxSignalTriggerChannel = Add(triggerPanel, new ComboBox { Items = { "Channel 1", "Channel 2", "Channel 3", "Channel 4" } });
+            sliderSignalTriggerValue = Add(triggerPanel, new Slider { Maximum = 100, TickFrequency = 1, IsSnapToTickEnabled = true });
+            buttonSignalTrigger = Add(triggerPanel, NewButton("Signal trigger", ButtonSignalTrigger_Click));
+
+            // compass
+            StackPanel compassPanel = AddTab(tabControl1, new TabItem(), "Compass");
+            buttonEnterCalibration = Add(compassPanel, NewButton("Enter calibration", ButtonEnterCalibration_Click));
+            labelCalibrationTime = Add(compassPanel, new Label());
+            buttonExitCalibration = Add(compassPanel, NewButton("Exit calibration", ButtonExitCalibration_Click));
+            buttonHeading = Add(compassPanel, NewButton("Heading", ButtonHeading_Click));
+            checkBoxGetHeadingContinuous = Add(compassPanel, new CheckBox { Content = "Continuous" });
+            Canvas compassCanvas = Add(compassPanel, new Canvas { Width = 200, Height = 200 });
+            labelHeading90 = new Label();
+            compassCanvas.Children.Add(labelHeading90);
+            lineNordZeiger = new System.Windows.Shapes.Line { X1 = 100, Y1 = 100, X2 = 100, Y2 = 10, Stroke = Brushes.Red, StrokeThickness = 2 };
+            compassCanvas.Children.Add(lineNordZeiger);
+            textBoxHeading = Add(compassPanel, new TextBox());
+
             // service
             StackPanel servicePanel = AddTab(tabControl1, new TabItem(), "Service");
             textBoxSendCommand = Add(servicePanel, new TextBox());
@@ -618,37 +650,16 @@ namespace Vibro22
             buttonResizeWindow = Add(servicePanel, NewButton("Resize window", buttonResizeWindow_Click));
             checkBoxHydrophonTest = Add(servicePanel, new CheckBox { Content = "Hydrophone test" });
             checkBoxSendCommandContinuous = Add(servicePanel, new CheckBox { Content = "Send continuously" });
-            comboBoxFlashSettings = Add(servicePanel, new ComboBox());
+            comboBoxFlashSettings = Add(servicePanel, new ComboBox { Items = {
+                new ComboBoxItem { Content = "us (USB baud / 1200)", Tag = "us" },
+                new ComboBoxItem { Content = "rs (RS485 baud / 1200)", Tag = "rs" },
+                new ComboBoxItem { Content = "ic", Tag = "ic" } } });
             comboBoxFlashSettings.DropDownClosed += ComboBoxFlashSettings_DropDownClosed;
             textBoxPermanentSettings = Add(servicePanel, new TextBox());
             buttonSetValue = Add(servicePanel, NewButton("Set value", ButtonSetValue_Click));
             buttonSafeFlash = Add(servicePanel, NewButton("Save to flash", ButtonSafeFlash_Click));
             comboBoxUnitPermanentSettings = Add(servicePanel, new ComboBox());
             comboBoxUnitPermanentSettings.DropDownClosed += ComboBoxUnitPermanentSettings_DropDownClosed;
-
-            // history
-            StackPanel historyPanel = AddTab(tabControl1, new TabItem(), "History");
-            buttonStoreHistoryImage = Add(historyPanel, NewButton("Store image", ButtonStoreHistoryImage_Click));
-            comboBoxTraceNumberInHistoryFiles = Add(historyPanel, new ComboBox());
-            comboBoxTraceNumberInHistoryFiles.DropDownClosed += ComboBoxTraceNumberInHistoryFiles_DropDownClosed;
-            checkBoxTrunkateHistory = Add(historyPanel, new CheckBox { Content = "Truncate" });
-            checkBoxOverwiteHistory = Add(historyPanel, new CheckBox { Content = "Overwrite" });
-            checkBoxZoomHistory = Add(historyPanel, new CheckBox { Content = "Zoom" });
-            checkBoxAutoUpdateHistory = Add(historyPanel, new CheckBox { Content = "Auto update" });
-            textBoxHistoryPath = Add(historyPanel, new TextBox());
-            buttonHistoryFolder = Add(historyPanel, NewButton("...", ButtonHistoryFolder_Click));
-            textBoxHistoryNumberChecked = Add(historyPanel, new TextBox());
-            labelNumberFilesInFolder = Add(historyPanel, new Label());
-            textBoxHistoryFiles2Check = Add(historyPanel, new TextBox());
-            textBoxHistoryWiggleWidth = Add(historyPanel, new TextBox());
-            textBoxHistoryWiggleDistance = Add(historyPanel, new TextBox());
-            buttonGetHistoryFiles = Add(historyPanel, NewButton("Get files", ButtonGetHistoryFiles_Click));
-            listBoxHistoryFiles = Add(historyPanel, new ListBox());
-            listBoxHistoryFiles.MouseRightButtonDown += ListBoxHistoryFiles_MouseRightButtonDown;
-            buttonUpdateHistory = Add(historyPanel, NewButton("Update", ButtonUpdateHistory_Click));
-            buttonShowHistory = Add(historyPanel, NewButton("Show", ButtonShowHistory_Click));
-            imageHistory = new Image();
-            scrollHistory = Add(historyPanel, new ScrollViewer { Content = imageHistory, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto });
         }
     }
 }
