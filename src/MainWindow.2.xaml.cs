@@ -593,13 +593,20 @@ namespace Vibro22
                 if (this.checkBackup.IsChecked == true)
                 {
                     string sBackupFolder = this.Seg2Directory2;
+                    string sBackupFilename = sLongFilename2;
+                    // The correlation file of store mode 3 goes to its own backup name, in the
+                    // correlation subfolder of the backup folder.
+                    if (filename == sCorrFilename1)
+                    {
+                        sBackupFolder = this.Seg2Directory2 + textBoxCorrSubfolder.Text;
+                        sBackupFilename = sCorrFilename2;
+                    }
 
                     if (Directory.Exists(sBackupFolder) == false) Directory.CreateDirectory(sBackupFolder);
 
-                    // The backup copies sLongFilename1 and not the file name just written.
-                    // File.Copy also fails when the backup already exists; that exception lands in
+                    // File.Copy fails when the backup already exists; that exception lands in
                     // the catch after the main file has been closed.
-                    File.Copy(sLongFilename1, sLongFilename2);
+                    File.Copy(filename, sBackupFilename);
                 }
 
                 this.labelStatusBar.Content = filename;

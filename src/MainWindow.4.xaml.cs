@@ -217,6 +217,7 @@ namespace Vibro22
             textBoxNOTE.Text = MySettings.Seg2Notes;
             textBoxHistoryPath.Text = MySettings.HistoryFolder;
             textBoxSEG2Folder.Text = MySettings.Seg2Folder1;
+            textBoxBackupFolder.Text = MySettings.Seg2Folder2;
             textBoxPrefix.Text = MySettings.SurveyPrefix;
             textCorrPrefix.Text = MySettings.CorrPrefix;
             // Sweep 
@@ -233,6 +234,8 @@ namespace Vibro22
                 textBoxPulsesPerMeter.Text = "0.0"; dPulsesPerMeter = 0;
             }
             textBoxDepthCounter.Text = MySettings.Depth.ToString("0.00", nfiUSA);
+            dLengthReference = MySettings.LengthReference;
+            textBoxLengthReference.Text = dLengthReference.ToString(nfiUSA);
 
             checkComLog.IsChecked = MySettings.UseComLogFile;
             checkExcelRecordingSheet.IsChecked = MySettings.UseExelSheet;
@@ -299,12 +302,26 @@ namespace Vibro22
             tmrCompass.Interval = TimeSpan.FromSeconds(1);
             tmrCompass.Tick += TmrCompassTick;
 
-            if (checkComLog.IsChecked == true) NewComlogFile();    // generate Logfile
-
             // empty package with all Bytes to "Zero"
             for (int i = 0; i < 1000; i++)
             {
                 byteEmtyPackage[i] = 0;
+            }
+
+            //Font
+            try
+            {
+                // gtf must be set before any history or trace legend is drawn, whether or not a
+                // serial port is found.
+                gtf = new GlyphTypeface(new Uri(Environment.GetFolderPath(Environment.SpecialFolder.Fonts) + "\\consola.ttf"));
+            }
+            catch (Exception ex)
+            {
+                ComLogError(ex.Message + " Please copy consolas.ttf in this directory");
+                System.Media.SystemSounds.Asterisk.Play();
+                // This fallback has no catch of its own, so if Courier is missing too the
+                // exception leaves Init_3_MySettings.
+                gtf = new GlyphTypeface(new Uri(Environment.GetFolderPath(Environment.SpecialFolder.Fonts) + "\\cour.ttf"));  // Courier
             }
 
             bool bPortExists = FindSerialPorts();
@@ -331,22 +348,6 @@ namespace Vibro22
                     ComLogError(ex.Message + "Error opening default serial port");
                     System.Media.SystemSounds.Asterisk.Play();
 
-                }
-                //Font
-                try
-                {
-                    // gtf must be set before any history is drawn, and it is only assigned when a
-                    // serial port was found. Without a port, the glyph runs in DisplayHistory have
-                    // no typeface.
-                    gtf = new GlyphTypeface(new Uri(Environment.GetFolderPath(Environment.SpecialFolder.Fonts) + "\\consola.ttf"));
-                }
-                catch (Exception ex)
-                {
-                    ComLogError(ex.Message + " Please copy consolas.ttf in this directory");
-                    System.Media.SystemSounds.Asterisk.Play();
-                    // This fallback has no catch of its own, so if Courier is missing too the
-                    // exception leaves Init_3_MySettings.
-                    gtf = new GlyphTypeface(new Uri(Environment.GetFolderPath(Environment.SpecialFolder.Fonts) + "\\cour.ttf"));  // Courier
                 }
             }
             else

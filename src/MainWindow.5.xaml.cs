@@ -513,12 +513,11 @@ namespace Vibro22
             {
                 Directory.CreateDirectory(newpath);
             }
-            // The first free name from ComLog1 to ComLog99 is used. If all exist, the loop ends on
-            // the last one checked and appends to it. The file names are built from the text box,
-            // not from the Personal-folder fallback.
+            // The first free name from ComLog1 to ComLog99 in that folder is used. If all exist,
+            // the loop ends on the last one checked and appends to it.
             for (int i = 1; i < 100 & bAlreadyExists; i++)
             {
-                path = textBoxComLogPath.Text + "ComLog" + i.ToString() + ".txt";
+                path = System.IO.Path.Combine(newpath, "ComLog" + i.ToString() + ".txt");
                 bAlreadyExists = File.Exists(path);
             }
 

@@ -997,9 +997,6 @@ namespace Vibro22
             // Waits 2 s for the arm to relax before reading its angle. This blocks the UI.
             System.Threading.Thread.Sleep(2000);
             GetArmAngle();
-            // The current display is set to a fixed 111 rather than to a measured value.
-            progressBarMotorCurrent.Value = 111;
-            labelMotorCurrent.Content = "111";
             this.Cursor = null;
         }
 
@@ -1116,12 +1113,13 @@ namespace Vibro22
         private void ButtonSetPulsesPerMeter_Click(object sender, RoutedEventArgs e)
         {
             // Parsed with US number formatting so that a dot is the decimal point whatever the
-            // system locale; a failed parse leaves the stored setting unchanged.
+            // system locale; a failed parse leaves the value in use and the stored setting unchanged.
+            double dPulses;
             bool success = Double.TryParse(textBoxPulsesPerMeter.Text, numStyle, cultUSA,
-                           out dPulsesPerMeter);
+                           out dPulses);
             if (success)
             {
-                dPulsesPerMeter = Double.Parse(textBoxPulsesPerMeter.Text, nfiUSA);
+                dPulsesPerMeter = dPulses;
                 textBoxPulsesPerMeter.Text = dPulsesPerMeter.ToString("0.00", nfiUSA);
 
                 MySettings.PulsesPerMeter = dPulsesPerMeter;

@@ -47,6 +47,7 @@ namespace Vibro22
                 ComLogError("LengthReference is not double");
                 return;
             }
+            this.dLengthReference = dLengthReference;   // kept for the settings
             // When the up/down box is checked, the sign is flipped, so 5000 pulses over 2.5 m is
             // stored as -2000. An unchecked or indeterminate box keeps the positive value. A
             // reference length of zero is not rejected, so the result becomes infinity or NaN and
@@ -331,6 +332,7 @@ namespace Vibro22
 
         private void CheckComLog_Checked(object sender, RoutedEventArgs e)
         {
+                if (swComLog == null) NewComlogFile();    // open the log when none is open
                 MySettings.UseComLogFile = true;
                 MySettings.Save();
         }
@@ -606,13 +608,9 @@ namespace Vibro22
             MySettings.Save(); 
         }
 
-        /// <summary>
-        /// This stores into IndexSignalTriggerUnit, the same setting that ComboSignalTriggerUnit
-        /// writes.
-        /// </summary>
         private void ComboTriggerUnit_DropDownClosed(object sender, EventArgs e)
         {
-            MySettings.IndexSignalTriggerUnit = comboTriggerUnit.SelectedIndex;
+            MySettings.IndexTriggerUnit = comboTriggerUnit.SelectedIndex;
             MySettings.Save(); 
         }
 

@@ -290,7 +290,7 @@ namespace Vibro22
             // settings
             tabPageEinstellungen = new TabItem();
             StackPanel settingsPanel = AddTab(tabControl1, tabPageEinstellungen, "Settings");
-            buttonPorts = Add(settingsPanel, NewButton("Ports", ButtonPorts_Click));
+            buttonPorts = Add(settingsPanel, NewButton("Ports", ButtonFindSerialPorts_Click));
             buttonCheckUnits = Add(settingsPanel, NewButton("Check units", ButtonCheckUnits_Click));
             buttonconnect2Unit1 = Add(settingsPanel, NewButton("Connect", ButtonConnect2Unit1_Click));
             comboPortNames = Add(settingsPanel, new ComboBox());
@@ -562,6 +562,7 @@ namespace Vibro22
             textBoxDepthCounter.TextChanged += TextBoxDepthCounter_TextChanged;
             textBoxPulsesPerMeter = Add(depthPanel, new TextBox());
             textBoxLengthReference = Add(depthPanel, new TextBox());
+            textBoxLengthReference.KeyDown += TextBoxLengthReference_KeyDown;
             toggleButtonReadEncoderPulses = Add(depthPanel, new ToggleButton { Content = "Read encoder pulses" });
             toggleButtonReadEncoderPulses.Checked += ToggleButtonReadEncoderPulses_Checked;
             toggleButtonReadEncoderPulses.Unchecked += ToggleButtonReadEncoderPulses_Unchecked;

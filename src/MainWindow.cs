@@ -380,8 +380,7 @@ namespace Vibro22
             string s4 = "<" + s1 + ">";
             textBoxComTraffic.AppendText(s4);
             textBoxComTraffic.ScrollToEnd();
-            // swComLog is only written while checkComLog is ticked. If the box is ticked but the
-            // writer has not been opened, this throws.
+            // swComLog is only written while checkComLog is ticked; ticking the box opens it.
             if (checkComLog.IsChecked == true) swComLog.Write(s4);  // is only opend when checked 
         }
         private void ComLogError(string s1)

@@ -547,7 +547,7 @@ namespace Vibro22
                         if (iCheck == -1)
                         {
                             
-                            serialPort1.Read(byteMyReciveBuffer, 0, iSampleBytes);
+                            serialPort1.Read(byteMyReciveBuffer, 0, iSampleBytes + 1);
                             for (int i = 0; i < iSampleBytes; i++)
                             {
                                 byteDataReturned[i] = byteMyReciveBuffer[i + 1];
@@ -566,7 +566,7 @@ namespace Vibro22
                             iErrorZero++;
                             iErrorSumme++;
                         }
-                        else
+                        else if (iCheck != -1)
                         {
                             serialPort1.Read(byteDataReturned, 0, iSampleBytes);                        
                         }
@@ -984,7 +984,7 @@ namespace Vibro22
             
             int iTraceSize = BitConverter.ToInt16(bytesInFile, iDataIndex32 + 2);
             int iStringEnd = BitConverter.ToInt16(bytesInFile, iDataIndex32 + 4);
-            int iNumberofTracesInFile = BitConverter.ToInt16(bytesInFile, iDataIndex32 + 8);
+            int iNumberofTracesInFile = BitConverter.ToInt32(bytesInFile, iDataIndex32 + 8);
             iSeg2FormatCodeHistory = BitConverter.ToInt16(bytesInFile, iDataIndex32 + 12);
 
             // The string descriptor chain starts after the trace pointer table; the value read at
