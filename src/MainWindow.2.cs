@@ -223,6 +223,8 @@ namespace Vibro22
             // Integer division truncates, so 3599 shows "North 359°" while the text box rounds it
             // to 360.
             labelCompassLeft.Content = "North " + (iHeading / 10).ToString() + "°";
+            // The needle is turned back by the heading about the canvas centre so it points north.
+            lineNordZeiger.RenderTransform = new RotateTransform(-dHeading, 100, 100);
         } // CommandReadHeading
 
         private void DrawStrom(int iStrom, int iZeit)
@@ -951,8 +953,9 @@ namespace Vibro22
             // A non-numeric reply throws here.
             int iPulses = int.Parse(s1);
             labelEncoderPulses.Content = iPulses.ToString();
-            // The pulse count from the reply is shown first, and then both the counter and the
-            // label are set to zero.
+            // The pulse count from the reply is shown first. The depth reached becomes the start
+            // depth, and then both the counter and the label are set to zero.
+            dStartDepth = dDepth;
             iDepthEncoderPulses = 0;
             labelEncoderPulses.Content = iDepthEncoderPulses.ToString();
 

@@ -216,6 +216,8 @@ namespace Vibro22
             textBoxObserver.Text = MySettings.Seg2Observer;
             textBoxNOTE.Text = MySettings.Seg2Notes;
             textBoxHistoryPath.Text = MySettings.HistoryFolder;
+            textBoxHistoryWiggleDistance.Text = MySettings.HistoryTraceWidth;
+            textBoxHistoryWiggleWidth.Text = MySettings.HistoryWiggleWidth;
             textBoxSEG2Folder.Text = MySettings.Seg2Folder1;
             textBoxBackupFolder.Text = MySettings.Seg2Folder2;
             textBoxPrefix.Text = MySettings.SurveyPrefix;

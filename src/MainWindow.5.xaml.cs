@@ -293,7 +293,7 @@ namespace Vibro22
                             // box is corrected so the fallback stays visible.
                             if (!bResult) { iMaxStack = 4; textBoxMaxNumberOfStacks.Text = "4"; }
 
-                            int iStacks = int.Parse(textBoxStackNumber.Text);
+                            int iStacks = int.Parse(textBoxStack.Text) + 1;
                             // Wait
                             do
                             {
@@ -304,10 +304,10 @@ namespace Vibro22
 
                             Preview();
 
-                            // The loop re-arms while the stack count reported in
-                            // textBoxStackNumber is at or below the maximum. Once it is above the
-                            // maximum, the loop stops and the optional SEG-2 write and clear are
-                            // done.
+                            // The loop re-arms while the next stack number (the stack just done,
+                            // shown in textBoxStack, plus one) is at or below the maximum. Once it
+                            // is above the maximum, the loop stops and the optional SEG-2 write and
+                            // clear are done.
                             if (iStacks <= iMaxStack)
                             {
                                 EnableTrigger();
@@ -348,6 +348,7 @@ namespace Vibro22
                                 // Tab index 4 is the result view that Preview also uses.
                                 tabControl1.SelectedIndex = 4;//display result
                             }
+                            EnableTrigger();
                         }
                         timer10Hz.Start();
                     }
@@ -879,9 +880,10 @@ namespace Vibro22
             progressBar1.Value = 0;
             int iStartSample = 0;
             int iEndSample = iSamplesToRead;
-            // The correlation preview shows the listening window only.
+            // The correlation preview reads data set 20 and shows the listening window only.
             if (comboPreview.SelectedIndex == 2)
             {
+                iStartSample = 20;
                 iEndSample = iSweepLagSamples;
             }
             byte[,] arr = ReadViewTraces(iStartSample, iEndSample);

@@ -419,7 +419,7 @@ namespace Vibro22
         private void ButtonDefault_Click(object sender, RoutedEventArgs e)
         {
             comboSampleRate.SelectedIndex = 3;
-            textBoxRecordingTime.Text = "500";
+            textBoxRecordingTime.Text = "1000";
             textBoxSweepTime.Text = "500";
             labelSweepLagMs.Content = "500";
             textBoxTriggerDelay.Text = "0";

@@ -294,10 +294,13 @@ namespace Vibro22
             buttonCheckUnits = Add(settingsPanel, NewButton("Check units", ButtonCheckUnits_Click));
             buttonconnect2Unit1 = Add(settingsPanel, NewButton("Connect", ButtonConnect2Unit1_Click));
             comboPortNames = Add(settingsPanel, new ComboBox());
+            labelConnectionUSBComPort.SetBinding(ContentProperty, new Binding("Text") { Source = comboPortNames });
             comboPortNames.DropDownClosed += ComboPortNames_DropDownClosed;
             comboBaudUSB = Add(settingsPanel, new ComboBox());
+            labelConnectionUSBBaudrate.SetBinding(ContentProperty, new Binding("Text") { Source = comboBaudUSB });
             comboBaudUSB.DropDownClosed += ComboBaudUSB_DropDownClosed;
             comboBaudRS485 = Add(settingsPanel, new ComboBox());
+            labelConnectionRS485Baudrate.SetBinding(ContentProperty, new Binding("Text") { Source = comboBaudRS485 });
             comboBaudRS485.DropDownClosed += ComboBaudRS485_DropDownClosed;
             comboTriggerUnit = Add(settingsPanel, new ComboBox());
             comboTriggerUnit.DropDownClosed += ComboTriggerUnit_DropDownClosed;
@@ -316,10 +319,12 @@ namespace Vibro22
             labelListeningSamples = Add(settingsPanel, new Label());
             labelSweepLagMs = Add(settingsPanel, new Label());
             comboSampleRate = Add(settingsPanel, new ComboBox { Items = { "250", "500", "1000", "2000", "4000", "8000", "16000", "48000" } });
+            lableSamplingRate.SetBinding(ContentProperty, new Binding("Text") { Source = comboSampleRate });
             comboSampleRate.DropDownClosed += ComboSampleRate_DropDownClosed;
             comboSettings = Add(settingsPanel, new ComboBox());
             comboSettings.DropDownClosed += ComboSettings_DropDownClosed;
             textBoxRecordingTime = Add(settingsPanel, new TextBox());
+            lableRecordingTime.SetBinding(ContentProperty, new Binding("Text") { Source = textBoxRecordingTime });
             textBoxRecordingTime.TextChanged += TextBoxRecordingTime_TextChanged;
             textBoxTriggerDelay = Add(settingsPanel, new TextBox());
             textBoxTriggerDelay.TextChanged += TextBoxTriggerDelay_TextChanged;
@@ -425,7 +430,7 @@ namespace Vibro22
             comboClamping.DropDownClosed += ComboClamping_DropDownClosed;
             labelCablehead = Add(clampingPanel, new Label());
             ProgressBarCablehead = Add(clampingPanel, new ProgressBar { Height = 16 });
-            ProgressBarSupplyCurrent = Add(clampingPanel, new ProgressBar { Height = 16 });
+            ProgressBarSupplyCurrent = Add(clampingPanel, new ProgressBar { Height = 16, Maximum = 1000 });
             labelSupplyCurrent = Add(clampingPanel, new Label());
             buttonStop = Add(clampingPanel, NewButton("Stop", ButtonStop_Click));
             buttonPressOn = Add(clampingPanel, NewButton("Press on", ButtonPressOn_Click));
@@ -436,7 +441,7 @@ namespace Vibro22
             sliderReleaseCurrent = Add(clampingPanel, new Slider { Maximum = 1000, TickFrequency = 1, IsSnapToTickEnabled = true });
             labelReleaseCurrent = Add(clampingPanel, new Label());
             labelReleaseCurrent.SetBinding(ContentProperty, new Binding("Value") { Source = sliderReleaseCurrent });
-            progressBarMotorCurrent = Add(clampingPanel, new ProgressBar { Height = 16 });
+            progressBarMotorCurrent = Add(clampingPanel, new ProgressBar { Height = 16, Maximum = 1000 });
             labelMotorCurrent = Add(clampingPanel, new Label());
             sliderReleaseAngle = Add(clampingPanel, new Slider { Maximum = 90, TickFrequency = 1, IsSnapToTickEnabled = true });
             labelSliderReleaseAngle = Add(clampingPanel, new Label());
@@ -450,7 +455,7 @@ namespace Vibro22
             sliderAngle = Add(clampingPanel, new Slider { Maximum = 90, TickFrequency = 1, IsSnapToTickEnabled = true });
             buttonGetArmAngle = Add(clampingPanel, NewButton("Get arm angle", ButtonGetArmAngle_Click));
             labelGetAngle = Add(clampingPanel, new Label());
-            checkBoxWatchArmAngleLive = Add(clampingPanel, new CheckBox { Content = "Watch arm angle" });
+            checkBoxWatchArmAngleLive = Add(clampingPanel, new CheckBox { Content = "Watch arm angle", IsChecked = true });
             labelRunningTime = Add(clampingPanel, new Label());
             labelReason = Add(clampingPanel, new Label());
 
@@ -476,7 +481,7 @@ namespace Vibro22
             tabStack = new TabItem { Header = "Stack" };
             tabControl1.Items.Add(tabStack);
             Grid stackGrid = new Grid();
-            tabStack.Content = stackGrid;
+            tabStack.Content = new ScrollViewer { Content = stackGrid, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
             gridStackCol0 = new ColumnDefinition { Width = GridLength.Auto };
             stackGrid.ColumnDefinitions.Add(gridStackCol0);
             stackGrid.ColumnDefinitions.Add(new ColumnDefinition());
@@ -559,6 +564,7 @@ namespace Vibro22
             // depth
             StackPanel depthPanel = AddTab(tabControl1, new TabItem(), "Depth");
             textBoxDepthCounter = Add(depthPanel, new TextBox());
+            labelDepthLeft.SetBinding(ContentProperty, new Binding("Text") { Source = textBoxDepthCounter });
             textBoxDepthCounter.TextChanged += TextBoxDepthCounter_TextChanged;
             textBoxPulsesPerMeter = Add(depthPanel, new TextBox());
             textBoxLengthReference = Add(depthPanel, new TextBox());
@@ -574,7 +580,7 @@ namespace Vibro22
             buttonCalculatePulsesPerMeter = Add(depthPanel, NewButton("Calculate pulses per meter", ButtonCalculatePulsesPerMeter_Click));
             buttonSetDepth = Add(depthPanel, NewButton("Set depth", ButtonSetDepth_Click));
             buttonSetPulsesPerMeter = Add(depthPanel, NewButton("Set pulses per meter", ButtonSetPulsesPerMeter_Click));
-            labelEncoderPulses = Add(depthPanel, new Label());
+            labelEncoderPulses = Add(depthPanel, new Label { Content = "0" });
             checkUpDownCounter = Add(depthPanel, new CheckBox { Content = "Up/down counter" });
 
             // history

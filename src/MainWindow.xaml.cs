@@ -761,6 +761,7 @@ namespace Vibro22
         private void ButtonUpdateHistory_Click(object sender, RoutedEventArgs e)
         {
             ListCheckedHistoryFiles();
+            GetParametersFromFirstHistoryFile();
         }
         // Button Show, show draw History, select shot channel in ComboBox in draw History
         private void ButtonShowHistory_Click(object sender, RoutedEventArgs e)
