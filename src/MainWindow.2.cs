@@ -606,7 +606,7 @@ namespace Vibro22
                     bStackComplete = true;
                     return careOfByte;
                 }
-                lDuration_in_clock_cycles = stopWatch.ElapsedTicks;
+                lDuration_in_clock_cycles = stopWatch.ElapsedMilliseconds;
 
                 iCount = serialPort1.BytesToRead;
                 // Only a buffer holding exactly one byte is examined. Longer replies are left
@@ -618,7 +618,7 @@ namespace Vibro22
                     {
                         careOfByte = true;
                         // correlation complete
-                        if (checkBoxSoundError.IsChecked == true)
+                        if (checkBoxSoundReady.IsChecked == true)
                             System.Media.SystemSounds.Asterisk.Play();
                         break;
                     }

@@ -214,7 +214,7 @@ namespace Vibro22
                                 UploadSweep();
                                 //"no" wait necessary, the processing unit will interrupt this until upload complete
                                 Thread.Sleep(800);
-                                //now wait for the signal: upload complete:
+                                //now wait for the signal: upload complete, or Stop, which unticks checkLoop:
                                 do
                                 {
                                     ts1 = DateTime.Now - dtUploadStartZeit;
@@ -230,8 +230,8 @@ namespace Vibro22
                                         bSweepUploadComplete = true;
                                         bSweepUploading = false;
                                         labelStatusBar.Content = labelprogBar2.Content;
-                                        labelprogBar2.Content = string.Empty;
                                         ComLogMessage(labelprogBar2.Content.ToString(), " ");
+                                        labelprogBar2.Content = string.Empty;
                                     }
                                     else
                                     {
@@ -239,15 +239,16 @@ namespace Vibro22
                                         bSweepUploadComplete = false;
                                         bSweepUploading = true;
                                     }
-                                } while (!bTemp);
+                                } while (!bTemp && checkLoop.IsChecked == true);
                             }
 
                             UploadChecksum();
                             //start the cross correlation:
                             dtCorrelationStartZeit = DateTime.Now;
                             DoCorrelate();
-                            // Polls every 900 ms until the unit confirms. StopLoop sets
-                            // bCorrComplete to true, which is what lets an abort leave this loop.
+                            // Polls every 900 ms until the unit confirms. Stop unticks checkLoop and
+                            // StopLoop sets bCorrComplete to true; either lets an abort leave this loop,
+                            // also one made during the upload above.
                             do
                             {
                                 ts1 = DateTime.Now - dtCorrelationStartZeit;
@@ -263,7 +264,7 @@ namespace Vibro22
                                 }
                                 System.Windows.Forms.Application.DoEvents();
                                 Thread.Sleep(900);
-                            } while (!bCorrComplete);
+                            } while (!bCorrComplete && checkLoop.IsChecked == true);
                             Preview();
                             if (checkSEG2.IsChecked == true)
                             {
@@ -645,7 +646,7 @@ namespace Vibro22
             int iAnzahl = comboPortNames.Items.Count;
             // Ports are probed from the last entry back to the first, at a fixed 115200 baud. The
             // first port that answers "ok" wins, and the port is left closed. A port that fails to
-            // open ends the whole search.
+            // open is skipped.
             for (int i = iAnzahl; i > 0; i--)
             {
                 serialPort1.Close();
@@ -668,7 +669,7 @@ namespace Vibro22
                         bSerialPortOpen = false;
                         checkUSBOpen.IsChecked = false;
 
-                        break;
+                        continue;
                     }
 
                     string sCommand = "\u001bid 1\r";
@@ -686,8 +687,8 @@ namespace Vibro22
                         string[] sTokens = sRead.Split(' ');
 
                         // The reply is expected to have at least three space-separated tokens. A
-                        // shorter reply throws here.
-                        string sAnswer = sTokens[2].ToLower();
+                        // shorter reply counts as no unit on that port.
+                        string sAnswer = sTokens.Length > 2 ? sTokens[2].ToLower() : String.Empty;
 
                         if (sAnswer == "ok")
                         {
@@ -768,8 +769,7 @@ namespace Vibro22
                 if (!bResult) { ComLogError("not integer!"); return; }
 
                 // The same number of checkboxes is added to both the display list and the SEG-2
-                // list. count counts both, so the trace count shown is twice the channel count of
-                // this unit.
+                // list. count counts both; the trace count shown is the channels of all units so far.
                 for (int i = 1; i <= result; i++)
                 {
                     chb3 = new CheckBox();
@@ -791,7 +791,7 @@ namespace Vibro22
                     listBoxSeg2Traces.Items.Add(chb3);
                     count++;
                 }
-                textBoxNumberOfTraces.Text = count.ToString();
+                textBoxNumberOfTraces.Text = iNumChannels.ToString();
                 iNumUnits++;
                 if (iNumUnits == 1)
                 {

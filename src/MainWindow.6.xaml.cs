@@ -1034,12 +1034,13 @@ namespace Vibro22
             string[] sListBoxEntry = comboBoxCorrelationUnit.Text.Split(' ');
             string[] sListBoxEntry2 = comboBoxCorrelationChannel.Text.Split(' ');
             // Example: "cr 3 10 2 4000 150" correlates the stack of channel 2 on unit 3 over 4000
-            // samples with a lag of 150. The send result is ignored.
+            // samples with a lag of 150. A failed send logs no start; the flag is still cleared,
+            // so the loop waits for Stop rather than take the last result as new.
             string s2 = "cr " + sListBoxEntry[1] + sCom + sListBoxEntry2[1] + " " + iSamplesToRead.ToString() + " " + iSweepLagSamples.ToString();
-            SendCommand(s2);
+            bCorrComplete = false;
+            if (SendCommand(s2) == false) return;
             ComLogCommand(s2);
 
-            bCorrComplete = false;
             ComLogTimeMessage("Correlation start", "\n");
         } // ende Correlate
 

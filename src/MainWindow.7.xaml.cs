@@ -41,7 +41,8 @@ namespace Vibro22
                 return;
             }
             bParse = double.TryParse(textBoxLengthReference.Text, numStyle, cultUSA, out dLengthReference);
-            if (!bParse)
+            // A reference length of zero is refused like text that does not parse.
+            if (!bParse || dLengthReference == 0)
             {
                 System.Media.SystemSounds.Asterisk.Play();
                 ComLogError("LengthReference is not double");
@@ -49,9 +50,7 @@ namespace Vibro22
             }
             this.dLengthReference = dLengthReference;   // kept for the settings
             // When the up/down box is checked, the sign is flipped, so 5000 pulses over 2.5 m is
-            // stored as -2000. An unchecked or indeterminate box keeps the positive value. A
-            // reference length of zero is not rejected, so the result becomes infinity or NaN and
-            // is still saved.
+            // stored as -2000. An unchecked or indeterminate box keeps the positive value.
             bool? temp = checkUpDownCounter.IsChecked;
             bool up = true;
             if (temp == up)
@@ -283,8 +282,8 @@ namespace Vibro22
 
         /// <summary>
         /// Limits the maximum stack count to the range 1 to 16 and writes the clamped value back to
-        /// the text box. Text that does not parse becomes 4. The stack number is parsed with
-        /// int.Parse, which throws on text that is not a number.
+        /// the text box. Text that does not parse becomes 4, and a stack number that does not parse
+        /// becomes 1.
         /// </summary>
         private void CheckStackAuto_Checked(object sender, RoutedEventArgs e)
         {
@@ -306,7 +305,8 @@ namespace Vibro22
                 iMaxNumberOfStack2 = 1;
                 textBoxMaxNumberOfStacks.Text = "1";
             }
-            int iStackNumber = int.Parse(textBoxStackNumber.Text);
+            int iStackNumber;
+            if (!int.TryParse(textBoxStackNumber.Text, out iStackNumber)) textBoxStackNumber.Text = "1";
             // Index 1 of both the store and preview combo boxes is selected for automatic
             // stacking.
             comboSEG2Store.SelectedIndex = 1;
@@ -966,7 +966,8 @@ namespace Vibro22
         }
 
         /// <summary>
-        /// Does nothing while receiving. The stack command is sent before the state flags are set.
+        /// Does nothing while receiving. A stack number that does not parse becomes 1 before it is
+        /// sent. The stack command is sent before the state flags are set.
         /// The button for the current stack (1 to 16) is highlighted, then the stack number moves
         /// forward, stopping at 16.
         /// </summary>
@@ -975,11 +976,11 @@ namespace Vibro22
             if (bReceiving)
                 return;
 
-            
+            int iCurrentStackNumber;
+            if (!int.TryParse(textBoxStackNumber.Text, out iCurrentStackNumber)) { iCurrentStackNumber = 1; textBoxStackNumber.Text = "1"; }
             CommandDoStack();
             bStackComplete = false;
             bStacking = true;
-            int iCurrentStackNumber = int.Parse(textBoxStackNumber.Text);
             switch (iCurrentStackNumber)
             {
                 case 1:
@@ -1042,11 +1043,12 @@ namespace Vibro22
 
         /// <summary>
         /// The number moves up only within 1 to 16, and down only from 2 to 16, so out-of-range
-        /// text leaves it unchanged.
+        /// text, or text that is not a number, leaves it unchanged.
         /// </summary>
         private void ButtonStackCounterIncrement_Click(object sender, RoutedEventArgs e)
         {
-            int temp = int.Parse(textBoxStackNumber.Text);
+            int temp;
+            int.TryParse(textBoxStackNumber.Text, out temp);
             
             if (temp > 0 & temp < 16)
             {
@@ -1057,7 +1059,8 @@ namespace Vibro22
 
         private void ButtonStackCounterDecrement_Click(object sender, RoutedEventArgs e)
         {
-            int temp = int.Parse(textBoxStackNumber.Text);
+            int temp;
+            int.TryParse(textBoxStackNumber.Text, out temp);
             
             if (temp > 1 & temp < 17)
             {

@@ -335,10 +335,9 @@ namespace Vibro22
                             serialPort1.Read(cReply, 0, i3);
                             string sReply = new string(cReply);
                             string[] splitsReceived = sReply.Split(new char[] { ' ' });
-                            // Unlike Connect2Units, there is no length check here. A reply with
-                            // fewer than three words throws, and the catch then drops the
-                            // remaining baud rates for this port and moves on to the next port.
-                            string sStatusReply = splitsReceived[2].ToLower();
+                            // As in Connect2Units, a reply with fewer than three words counts as
+                            // a failure, and the next baud rate is tried.
+                            string sStatusReply = splitsReceived.Length > 2 ? splitsReceived[2].ToLower() : String.Empty;
                             if (sStatusReply == "ok")  // wenns antwortet gut
                             {
                                 // The combo indices are set from the loop positions, so

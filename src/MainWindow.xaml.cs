@@ -346,7 +346,8 @@ namespace Vibro22
                 SendCommand(sCommand);
                 ComLogCommand(sCommand);
 
-                iRecBytes = Wait4ReceivedBytes(iSampleBytes, 100);
+                // Bytes past the request are left in the port buffer, which the next send clears.
+                iRecBytes = Math.Min(Wait4ReceivedBytes(iSampleBytes, 100), iSampleBytes);
                 if (serialPort1.IsOpen)
                 {
                     serialPort1.Read(byteDataReturned, 0, iRecBytes);
@@ -655,6 +656,7 @@ namespace Vibro22
                                     }
                                     ComLogMessage("Zero-Packet", "\n");
                                     iErrorZero++;
+                                    iErrorCounter = 0;
                                 }
                                 else
                                 {
@@ -728,14 +730,15 @@ namespace Vibro22
             string sCommand = "rl " + sUnit2 + " " + sComponent + " " + sDataFormat + " " + sValue + " " + sStride;
             SendCommand(sCommand);
             ComLogCommand(sCommand);
-            int iRecBytes = Wait4ReceivedBytes(iBytes, 10);
+            int iRecBytes = Math.Min(Wait4ReceivedBytes(iBytes, 10), iBytes);
             if (iBytes != iRecBytes)
             {
                 string sErrors = iRecBytes.ToString() + " of" + sValue;
                 ComLogError(sErrors);
             }
-            // The buffer is sized from the sample count, so one byte is expected per sample.
-            serialPort1.Read(byteDataReturned, 0, iRecBytes);
+            // The buffer is sized from the sample count, so one byte is expected per sample; bytes
+            // past it stay in the port buffer, which the next send clears.
+            if (serialPort1.IsOpen) serialPort1.Read(byteDataReturned, 0, iRecBytes);
 
             return byteDataReturned;
         }
