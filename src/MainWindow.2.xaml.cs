@@ -248,6 +248,7 @@ namespace Vibro22
         private void WriteSEG2File(byte[,] dataArray, int iNumSamples)
         {
             this.Cursor = Cursors.Wait;     //prepare cursor
+            FileStream myFileStream = null;
 
             try
             {
@@ -289,7 +290,7 @@ namespace Vibro22
                 }
 
                 string filename = textBoxCompleteFileName.Text;
-                FileStream myFileStream = new FileStream(filename, FileMode.Create, FileAccess.Write);
+                myFileStream = new FileStream(filename, FileMode.Create, FileAccess.Write);
                 BinaryWriter myBinaryWriter = new BinaryWriter(myFileStream);
 
                 // Fixed SEG-2 file descriptor start; the first Int32 holds the block id and
@@ -616,7 +617,8 @@ namespace Vibro22
             catch (Exception e)
             {
                 // Every failure (folder, file in use, parse error) is only logged and shown in the
-                // status bar; the caller goes on to count the file as written.
+                // status bar, and the file is closed; the caller goes on to count the file as written.
+                if (myFileStream != null) myFileStream.Close();
                 String smessage = e.Message + " Error writing seg2 file";
                 ComLogTimeMessage(smessage, "\n");
                 labelStatusBar.Content = smessage;

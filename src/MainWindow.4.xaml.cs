@@ -511,10 +511,11 @@ namespace Vibro22
                 {
                     // Each file's chosen trace is scaled by its own peak, so every wiggle spans
                     // the same width whatever its absolute amplitude. A trace that is all zeros
-                    // leaves dMax at 0, and the division below then gives NaN samples.
+                    // is divided by 1 and stays a flat line.
                     double dAbs = Math.Abs(allTraces[iFile, iTrace - 1, s]);
                     if (dAbs > dMax) dMax = dAbs;
                 }
+                if (dMax == 0) dMax = 1;
                 for (int s = 0; s < iSamples; s++)
                 {
                     dNormalized[s] = allTraces[iFile, iTrace - 1, s] / dMax;

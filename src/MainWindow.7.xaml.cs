@@ -121,7 +121,8 @@ namespace Vibro22
         /// <summary>
         /// On close, the RS485 baud rate is reset and the settings are written before Excel is shut
         /// down. Any failure while closing the workbook, quitting Excel or releasing the COM
-        /// objects is swallowed, so closing never throws from here.
+        /// objects is swallowed, so closing never throws from here; a workbook that fails to close
+        /// still lets Excel quit.
         /// </summary>
         private void Window1_Closed(object sender, EventArgs e)
         {
@@ -133,6 +134,10 @@ namespace Vibro22
                 // The workbook is closed with save changes set to true, then Excel quits, then the
                 // application, workbook and sheet COM references are released.
                 xlWb1.Close(true, misVal, misVal);
+            }
+            catch { }
+            try
+            {
                 xlApp1.Quit();
                 ReleaseExcelObject(xlApp1);
                 ReleaseExcelObject(xlWb1);

@@ -804,10 +804,10 @@ namespace Vibro22
             {
                 Directory.CreateDirectory(speicherOrt);
             }
-            // The file name holds only the time of day, so saving again in the same second, or at
-            // the same time on another day, overwrites the earlier image.
-            string fullPath = speicherOrt + "Img" + HMSTIME + ".png";
-            string fullPath1 = speicherOrt + "Img" + HMSTIME + ".tiff";
+            // The file name holds the date and the time of day, so only saving again in the same
+            // second overwrites the earlier image.
+            string fullPath = speicherOrt + "Img" + YMDDAY + "_" + HMSTIME + ".png";
+            string fullPath1 = speicherOrt + "Img" + YMDDAY + "_" + HMSTIME + ".tiff";
 
             FileStream fs = File.Open(fullPath, FileMode.Create);
             FileStream fs1 = File.Open(fullPath1, FileMode.Create);
@@ -904,9 +904,12 @@ namespace Vibro22
                     listBoxHistoryFiles.Items.Add(myCheckBox);
                 }
             }
-            catch
+            catch (Exception e1)
             {
+                // An invalid or missing folder leaves no files to list, and says why.
                 listBoxHistoryFiles.Items.Clear();
+                HistoryFileList = new string[0];
+                ComLogError("History folder: " + e1.Message);
             }
         }
         // list all .Sg2 checked in ListBoxHistory
@@ -963,8 +966,8 @@ namespace Vibro22
             StringBuilder stringDescription = new StringBuilder();
             int iPackage;
 
-            // With nothing checked the array is empty and indexing [0] throws, so the null test
-            // does not cover that case.
+            // With nothing checked the array is empty, and there is no first file to read.
+            if (SelectedFileList.Length == 0) return;
             string sFirstFile = SelectedFileList[0];
             if (sFirstFile == null) return;
             bytesInFile = System.IO.File.ReadAllBytes(sFirstFile);
