@@ -742,7 +742,6 @@ namespace Vibro22
             }
             else
             {
-                int count = 0;
                 int rxBytes = serialPort1.BytesToRead;
                 if (rxBytes == 0)
                 {
@@ -769,7 +768,7 @@ namespace Vibro22
                 if (!bResult) { ComLogError("not integer!"); return; }
 
                 // The same number of checkboxes is added to both the display list and the SEG-2
-                // list. count counts both; the trace count shown is the channels of all units so far.
+                // list. The trace count shown is the channels of all units so far.
                 for (int i = 1; i <= result; i++)
                 {
                     chb3 = new CheckBox();
@@ -779,7 +778,6 @@ namespace Vibro22
                     chb3.IsChecked = true;
                     listBoxChannels.Items.Add(chb3);
                     iNumChannels++;
-                    count++;
                 }
                 for (int i = 1; i <= result; i++)
                 {
@@ -789,7 +787,6 @@ namespace Vibro22
                     chb3.Content = sUnit + "\t" + i.ToString();
                     chb3.IsChecked = true;
                     listBoxSeg2Traces.Items.Add(chb3);
-                    count++;
                 }
                 textBoxNumberOfTraces.Text = iNumChannels.ToString();
                 iNumUnits++;
