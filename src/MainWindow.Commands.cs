@@ -516,12 +516,12 @@ namespace Vibro22
         private bool Check4UploadComplete()
         {
             // CPU has data ready and is waiting for download command
-            bool bTraceComplete = false;
+            bool bUploadComplete = false;
 
             if (serialPort1.IsOpen == false)
             {
                 ComLogError("serial port closed");
-                return bTraceComplete;
+                return bUploadComplete;
             }
 
             string sCommand = string.Empty;
@@ -540,7 +540,7 @@ namespace Vibro22
                 int c1 = serialPort1.ReadChar();
                 if (c1 == '1')
                 {
-                    bTraceComplete = true;
+                    bUploadComplete = true;
                     ts1 = DateTime.Now - dtUploadStartZeit;
                     string sMessage = comboBoxReferenceSweepUnit.Text + " Upload time " + ts1.Minutes.ToString("00")
                                         + ":" + ts1.Seconds.ToString("00");
@@ -548,7 +548,7 @@ namespace Vibro22
                     labelStatusBar.Content = sMessage;
                 }
             }
-            return bTraceComplete;
+            return bUploadComplete;
 
         }// Check4UploadComplete
 
@@ -580,17 +580,17 @@ namespace Vibro22
         private bool Check4StackComplete(long lWaitMilliSeconds)
         {
             // CPU has data ready and is waiting for download command
-            bool careOfByte = false;
+            bool bStackComplete1 = false;
             if (serialPort1.IsOpen == false)
             {
                 ComLogError("serial port closed");
                 // A closed port sets the stack-complete flag so that waiting callers stop, even
                 // though no data is ready.
                 bStackComplete = true;
-                return careOfByte;
+                return bStackComplete1;
             }
             Int32 iCount = 0;
-            long lDuration_in_clock_cycles;
+            long lDurationMilliSeconds;
             int c1;
             string[] sa1 = comboWatchUnit.Text.Split(' ');
             string sUnit = "sc " + sa1[1];
@@ -604,9 +604,9 @@ namespace Vibro22
                 {
                     ComLogError("serial port closed");
                     bStackComplete = true;
-                    return careOfByte;
+                    return bStackComplete1;
                 }
-                lDuration_in_clock_cycles = stopWatch.ElapsedMilliseconds;
+                lDurationMilliSeconds = stopWatch.ElapsedMilliseconds;
 
                 iCount = serialPort1.BytesToRead;
                 // Only a buffer holding exactly one byte is examined. Longer replies are left
@@ -616,7 +616,7 @@ namespace Vibro22
                     c1 = serialPort1.ReadChar();
                     if (c1 == '1')
                     {
-                        careOfByte = true;
+                        bStackComplete1 = true;
                         // correlation complete
                         if (checkBoxSoundReady.IsChecked == true)
                             System.Media.SystemSounds.Asterisk.Play();
@@ -624,10 +624,10 @@ namespace Vibro22
                     }
                 }
 
-            } while (lDuration_in_clock_cycles < lWaitMilliSeconds );
+            } while (lDurationMilliSeconds < lWaitMilliSeconds );
 
             stopWatch.Stop();
-            return careOfByte;
+            return bStackComplete1;
         }// Check4StackComplete
 
         private bool Check4TraceComplete(long lWaitMilliSeconds)
@@ -642,7 +642,7 @@ namespace Vibro22
             }
 
             Int32 iCount = 0;
-            long lDuration_in_clock_cycles;
+            long lDurationMilliSeconds;
 
             int c1;
             string sUnit = "tc 1";
@@ -652,7 +652,7 @@ namespace Vibro22
             Stopwatch stopWatch = Stopwatch.StartNew();
             do
             {
-                lDuration_in_clock_cycles = stopWatch.ElapsedMilliseconds;
+                lDurationMilliSeconds = stopWatch.ElapsedMilliseconds;
                 iCount = serialPort1.BytesToRead;
                 // The same rule applies here: only a single-byte reply is read. A '1' ends the
                 // wait early, and otherwise the loop spins until lWaitMilliSeconds has elapsed.
@@ -668,7 +668,7 @@ namespace Vibro22
                     }
 
                 }
-            } while (lDuration_in_clock_cycles < lWaitMilliSeconds);
+            } while (lDurationMilliSeconds < lWaitMilliSeconds);
 
             stopWatch.Stop();
             return bTraceComplete1;
@@ -686,11 +686,11 @@ namespace Vibro22
             if (SendCommand("it 1") == false) return false;
             ComLogCommand("it 1");
             // Catch flag
-            long lDuration_in_clock_cycles;
+            long lDurationMilliSeconds;
             Stopwatch stopWatch = Stopwatch.StartNew();
             do
             {
-                lDuration_in_clock_cycles = stopWatch.ElapsedMilliseconds;
+                lDurationMilliSeconds = stopWatch.ElapsedMilliseconds;
                 iCount = serialPort1.BytesToRead;
                 if (iCount == 1)
                 {
@@ -704,7 +704,7 @@ namespace Vibro22
                         break;
                     }
                 }
-            } while (lDuration_in_clock_cycles < lWaitMilliSeconds);
+            } while (lDurationMilliSeconds < lWaitMilliSeconds);
             stopWatch.Stop();
 
             return bTriggered;

@@ -78,7 +78,7 @@ namespace Vibro22
 
         internal ComboBox comboBoxCorrelationChannel, comboPreview, comboStackSource, comboSEG2Store, comboWatchUnit,
             comboPortNames, comboBaudUSB, comboBaudRS485, comboTriggerUnit, comboBoxCabletestUnit, comboSampleRate,
-            comboSettings, comboBoxNumberOffsetSamples, comboBoxReadTolerance, comboBox1, comboClamping,
+            comboSettings, comboBoxNumberOffsetSamples, comboBoxReadTolerance, comboBoxSampleFormat, comboClamping,
             comboBoxLiveUnit, comboBoxLiveSamples, comboBoxLiveComponent, comboBoxLiveGain, comboBoxLiveStride,
             comboBoxReferenceSweepUnit, comboBoxReferenceSweepChannel, comboBoxDownloadUnit,
             comboBoxDownloadSweepNumber, comboBoxCorrelationUnit, comboBoxCorrelationTrace, comboSignalTriggerUnit,
@@ -413,7 +413,7 @@ namespace Vibro22
             textBoxSizeOfDescriptorBlock = Add(filesPanel, new TextBox());
             textBoxBytesInDataBlock = Add(filesPanel, new TextBox());
             textBoxSamplesInDataBlock = Add(filesPanel, new TextBox());
-            comboBox1 = Add(filesPanel, new ComboBox { Items = { "32 bit integer", "32 bit float" }, SelectedIndex = 1 });
+            comboBoxSampleFormat = Add(filesPanel, new ComboBox { Items = { "32 bit integer", "32 bit float" }, SelectedIndex = 1 });
             textBoxTraceType = Add(filesPanel, new TextBox());
             textBoxSampleInterval = Add(filesPanel, new TextBox());
             textBoxRecordNumber = Add(filesPanel, new TextBox());

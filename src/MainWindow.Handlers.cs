@@ -32,8 +32,8 @@ namespace Vibro22
             // with data already arriving on the shared serial port.
             if (bReceiving) return;
 
-            byte[,] cBackground = ReadViewTraces(116, iSamplesToRead);
-            DisplayActualTraces(cBackground);
+            byte[,] arrStack = ReadViewTraces(116, iSamplesToRead);
+            DisplayActualTraces(arrStack);
 
             string[] sListBoxEntry = comboWatchUnit.Text.Split(' ');
             // The second space-separated word of the unit combo text is the unit number; a
@@ -47,8 +47,8 @@ namespace Vibro22
         {
             if (bReceiving) return;
 
-            byte[,] cBackground = ReadViewTraces(115, iSamplesToRead);
-            DisplayActualTraces(cBackground);
+            byte[,] arrStack = ReadViewTraces(115, iSamplesToRead);
+            DisplayActualTraces(arrStack);
 
             string[] sListBoxEntry = comboWatchUnit.Text.Split(' ');
             CommandReadPeak(Int32.Parse(sListBoxEntry[1]), 3, 115);
@@ -58,8 +58,8 @@ namespace Vibro22
         {
             if (bReceiving) return;
 
-            byte[,] cBackground = ReadViewTraces(114, iSamplesToRead);
-            DisplayActualTraces(cBackground);
+            byte[,] arrStack = ReadViewTraces(114, iSamplesToRead);
+            DisplayActualTraces(arrStack);
 
             string[] sListBoxEntry = comboWatchUnit.Text.Split(' ');
             CommandReadPeak(Int32.Parse(sListBoxEntry[1]), 3, 114);
@@ -69,8 +69,8 @@ namespace Vibro22
         {
             if (bReceiving) return;
 
-            byte[,] cBackground = ReadViewTraces(113, iSamplesToRead);
-            DisplayActualTraces(cBackground);
+            byte[,] arrStack = ReadViewTraces(113, iSamplesToRead);
+            DisplayActualTraces(arrStack);
 
             string[] sListBoxEntry = comboWatchUnit.Text.Split(' ');
             CommandReadPeak(Int32.Parse(sListBoxEntry[1]), 3, 113);
@@ -79,8 +79,8 @@ namespace Vibro22
         {
             if (bReceiving) return;
 
-            byte[,] cBackground = ReadViewTraces(112, iSamplesToRead);
-            DisplayActualTraces(cBackground);
+            byte[,] arrStack = ReadViewTraces(112, iSamplesToRead);
+            DisplayActualTraces(arrStack);
 
             string[] sListBoxEntry = comboWatchUnit.Text.Split(' ');
             CommandReadPeak(Int32.Parse(sListBoxEntry[1]), 3, 112);
@@ -89,8 +89,8 @@ namespace Vibro22
         {
             if (bReceiving) return;
 
-            byte[,] cBackground = ReadViewTraces(111, iSamplesToRead);
-            DisplayActualTraces(cBackground);
+            byte[,] arrStack = ReadViewTraces(111, iSamplesToRead);
+            DisplayActualTraces(arrStack);
 
             string[] sListBoxEntry = comboWatchUnit.Text.Split(' ');
             CommandReadPeak(Int32.Parse(sListBoxEntry[1]), 3, 111);
@@ -99,8 +99,8 @@ namespace Vibro22
         {
             if (bReceiving) return;
 
-            byte[,] cBackground = ReadViewTraces(110, iSamplesToRead);
-            DisplayActualTraces(cBackground);
+            byte[,] arrStack = ReadViewTraces(110, iSamplesToRead);
+            DisplayActualTraces(arrStack);
 
             string[] sListBoxEntry = comboWatchUnit.Text.Split(' ');
             CommandReadPeak(Int32.Parse(sListBoxEntry[1]), 3, 110);
@@ -109,8 +109,8 @@ namespace Vibro22
         {
             if (bReceiving) return;
 
-            byte[,] cBackground = ReadViewTraces(109, iSamplesToRead);
-            DisplayActualTraces(cBackground);
+            byte[,] arrStack = ReadViewTraces(109, iSamplesToRead);
+            DisplayActualTraces(arrStack);
 
             string[] sListBoxEntry = comboWatchUnit.Text.Split(' ');
             CommandReadPeak(Int32.Parse(sListBoxEntry[1]), 3, 109);
@@ -119,8 +119,8 @@ namespace Vibro22
         {
             if (bReceiving) return;
 
-            byte[,] cBackground = ReadViewTraces(108, iSamplesToRead);
-            DisplayActualTraces(cBackground);
+            byte[,] arrStack = ReadViewTraces(108, iSamplesToRead);
+            DisplayActualTraces(arrStack);
 
             string[] sListBoxEntry = comboWatchUnit.Text.Split(' ');
             CommandReadPeak(Int32.Parse(sListBoxEntry[1]), 3, 108);
@@ -129,8 +129,8 @@ namespace Vibro22
         {
             if (bReceiving) return;
 
-            byte[,] cBackground = ReadViewTraces(107, iSamplesToRead);
-            DisplayActualTraces(cBackground);
+            byte[,] arrStack = ReadViewTraces(107, iSamplesToRead);
+            DisplayActualTraces(arrStack);
 
             string[] sListBoxEntry = comboWatchUnit.Text.Split(' ');
             CommandReadPeak(Int32.Parse(sListBoxEntry[1]), 3, 107);
@@ -139,8 +139,8 @@ namespace Vibro22
         {
             if (bReceiving) return;
 
-            byte[,] cBackground = ReadViewTraces(106, iSamplesToRead);
-            DisplayActualTraces(cBackground);
+            byte[,] arrStack = ReadViewTraces(106, iSamplesToRead);
+            DisplayActualTraces(arrStack);
 
             string[] sListBoxEntry = comboWatchUnit.Text.Split(' ');
             CommandReadPeak(Int32.Parse(sListBoxEntry[1]), 3, 106);
@@ -149,8 +149,8 @@ namespace Vibro22
         {
             if (bReceiving) return;
 
-            byte[,] cBackground = ReadViewTraces(105, iSamplesToRead);
-            DisplayActualTraces(cBackground);
+            byte[,] arrStack = ReadViewTraces(105, iSamplesToRead);
+            DisplayActualTraces(arrStack);
 
             string[] sListBoxEntry = comboWatchUnit.Text.Split(' ');
             CommandReadPeak(Int32.Parse(sListBoxEntry[1]), 3, 105);
@@ -159,8 +159,8 @@ namespace Vibro22
         {
             if (bReceiving) return;
 
-            byte[,] cBackground = ReadViewTraces(104, iSamplesToRead);
-            DisplayActualTraces(cBackground);
+            byte[,] arrStack = ReadViewTraces(104, iSamplesToRead);
+            DisplayActualTraces(arrStack);
 
             string[] sListBoxEntry = comboWatchUnit.Text.Split(' ');
             CommandReadPeak(Int32.Parse(sListBoxEntry[1]), 3, 104);
@@ -169,8 +169,8 @@ namespace Vibro22
         {
             if (bReceiving) return;
 
-            byte[,] cBackground = ReadViewTraces(103, iSamplesToRead);
-            DisplayActualTraces(cBackground);
+            byte[,] arrStack = ReadViewTraces(103, iSamplesToRead);
+            DisplayActualTraces(arrStack);
 
             string[] sListBoxEntry = comboWatchUnit.Text.Split(' ');
             CommandReadPeak(Int32.Parse(sListBoxEntry[1]), 3, 103);
@@ -179,8 +179,8 @@ namespace Vibro22
         {
             if (bReceiving) return;
 
-            byte[,] cBackground = ReadViewTraces(102, iSamplesToRead);
-            DisplayActualTraces(cBackground);
+            byte[,] arrStack = ReadViewTraces(102, iSamplesToRead);
+            DisplayActualTraces(arrStack);
 
             string[] sListBoxEntry = comboWatchUnit.Text.Split(' ');
             CommandReadPeak(Int32.Parse(sListBoxEntry[1]), 3, 102);
@@ -193,8 +193,8 @@ namespace Vibro22
 
            // Stack button N maps to slot 100 + N, so slot 101 here; keep that offset if buttons
            // are added.
-           byte[,] cBackground = ReadViewTraces(101, iSamplesToRead);
-            DisplayActualTraces(cBackground);
+           byte[,] arrStack = ReadViewTraces(101, iSamplesToRead);
+            DisplayActualTraces(arrStack);
 
             string[] sListBoxEntry = comboWatchUnit.Text.Split(' ');
             CommandReadPeak(Int32.Parse(sListBoxEntry[1]), 3, 101);
@@ -787,9 +787,9 @@ namespace Vibro22
             {
                 System.Threading.Thread.Sleep(66);
                 int iTimes = i * 1200;
-                string sWho = iTimes.ToString();
+                string sBaud = iTimes.ToString();
                 bool success = CableTest(iUnit1, iUnit2, i);
-                sRS485 = sWho;
+                sRS485 = sBaud;
                 if (!success)
                 {
                     bRS485Test = false;
@@ -798,8 +798,8 @@ namespace Vibro22
                     return;
                 } // fehler im test
 
-                string sWho2 = String.Format("{0:0,0}", iTimes);
-                labelBaud2.Content = sWho2;
+                string sBaudGrouped = String.Format("{0:0,0}", iTimes);
+                labelBaud2.Content = sBaudGrouped;
                 progressBarCableTest.Value = i;
                 if (!bRS485Test)
                     return;
@@ -917,7 +917,7 @@ namespace Vibro22
         {
             iShotNumber = 0;
             iNumberOfTraces2Draw = 0;
-            dg1.Children.Clear();
+            dgTraces.Children.Clear();
         }
 
         private void TextBoxPreviewTraceWidth_TextChanged(object sender, TextChangedEventArgs e)

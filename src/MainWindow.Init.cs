@@ -36,12 +36,12 @@ namespace Vibro22
 
         object misVal = System.Reflection.Missing.Value;
 
-        DrawingGroup dg1 = new DrawingGroup();
-        DrawingGroup dg2 = new DrawingGroup();
-        DrawingGroup dg3 = new DrawingGroup();
-        DrawingGroup dg4 = new DrawingGroup();
-        DrawingGroup dg5 = new DrawingGroup();
-        DrawingGroup dg6 = new DrawingGroup();
+        DrawingGroup dgTraces = new DrawingGroup();
+        DrawingGroup dgActualTrace = new DrawingGroup();
+        DrawingGroup dgStackResult = new DrawingGroup();
+        DrawingGroup dgCorr = new DrawingGroup();
+        DrawingGroup dgHistory = new DrawingGroup();
+        DrawingGroup dgLive = new DrawingGroup();
         DrawingGroup dgMotor = new DrawingGroup();
         GeometryGroup ggMotor = new GeometryGroup();
 
@@ -120,7 +120,7 @@ namespace Vibro22
         {
             InitializeComponent();
 
-            Init_1_MySettings();
+            InitFromMySettings();
 
             timer10Hz.Interval = TimeSpan.FromMilliseconds(100);
             timer10Hz.Tick += Timer10Hz_Tick;
@@ -134,9 +134,9 @@ namespace Vibro22
         }
 
         //---------------------------------------------------------------
-        //------------- Init_1------------ -------------------------------
+        //------------- InitFromMySettings ------------------------------
         //---------------------------------------------------------------
-        private void Init_1_MySettings()
+        private void InitFromMySettings()
         {
             // Set Tabitem
             iTabControlIndex = 0;
@@ -296,9 +296,9 @@ namespace Vibro22
 
 
         //---------------------------------------------------------------
-        //------------- Init_3------------ -------------------------------
+        //------------- InitFontAndSerialPort ---------------------------
         //---------------------------------------------------------------
-        private void Init_3_MySettings()
+        private void InitFontAndSerialPort()
         {
             // Compass Init
             tmrCompass.Interval = TimeSpan.FromSeconds(1);
@@ -322,7 +322,7 @@ namespace Vibro22
                 ComLogError(ex.Message + " Please copy consolas.ttf in this directory");
                 System.Media.SystemSounds.Asterisk.Play();
                 // This fallback has no catch of its own, so if Courier is missing too the
-                // exception leaves Init_3_MySettings.
+                // exception leaves InitFontAndSerialPort.
                 gtf = new GlyphTypeface(new Uri(Environment.GetFolderPath(Environment.SpecialFolder.Fonts) + "\\cour.ttf"));  // Courier
             }
 
@@ -488,9 +488,9 @@ namespace Vibro22
             // Truncation caps the plot height at 1000 samples, i.e. 1000 pixels below the top
             // offset.
             if (checkBoxTrunkateHistory.IsChecked == true && iSamples > 1000) iSamples = 1000;
-            // With overwrite checked, earlier columns stay in dg5 and the new ones are drawn on
+            // With overwrite checked, earlier columns stay in dgHistory and the new ones are drawn on
             // top at the same x positions.
-            if (checkBoxOverwiteHistory.IsChecked == false) dg5.Children.Clear();
+            if (checkBoxOverwiteHistory.IsChecked == false) dgHistory.Children.Clear();
 
             int iTrace;
             // The trace number is 1-based, and the array index is iTrace - 1. A value outside 1 to
@@ -574,7 +574,7 @@ namespace Vibro22
                 {
                     ushort[] glyph = new ushort[] { gtf.CharacterToGlyphMap[c] };
                     GlyphRun runChar = new GlyphRun(gtf, 0, false, pointSize, glyph, new Point(iXPos - 3, dCharY), dCharAdvance, null, null, null, null, null, null);
-                    dg5.Children.Add(new GlyphRunDrawing(Brushes.Black, runChar));
+                    dgHistory.Children.Add(new GlyphRunDrawing(Brushes.Black, runChar));
                     dCharY += pointSize;
                 }
 
@@ -585,7 +585,7 @@ namespace Vibro22
                 {
                     ggMinor.Children.Add(new LineGeometry(new Point(iXPos - iWiggleDistance / 2, iY), new Point(iXPos + iWiggleDistance / 2, iY)));
                 }
-                dg5.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.DimGray, 0.4), ggMinor));
+                dgHistory.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.DimGray, 0.4), ggMinor));
 
                 // major ticks
                 GeometryGroup ggMajor = new GeometryGroup();
@@ -593,7 +593,7 @@ namespace Vibro22
                 {
                     ggMajor.Children.Add(new LineGeometry(new Point(iXPos - iWiggleDistance / 2, iY), new Point(iXPos + iWiggleDistance / 2, iY)));
                 }
-                dg5.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Black, 0.4), ggMajor));
+                dgHistory.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Black, 0.4), ggMajor));
 
                 // time label only beside the first trace
                 if (iXPos < 60)
@@ -609,7 +609,7 @@ namespace Vibro22
                     // The label is placed beside the first major tick below the top offset, i.e.
                     // one major interval down.
                     GlyphRun runLabel = new GlyphRun(gtf, 0, false, pointSize, glyphs, new Point(3, iMajorTick + iTopOffset), advances, null, null, null, null, null, null);
-                    dg5.Children.Add(new GlyphRunDrawing(Brushes.Black, runLabel));
+                    dgHistory.Children.Add(new GlyphRunDrawing(Brushes.Black, runLabel));
                 }
 
                 // wiggle trace, positive part filled by horizontal lines
@@ -645,13 +645,13 @@ namespace Vibro22
                 }
                 if (brushWiggle != null)
                 {
-                    dg5.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(brushWiggle, 0.6), ggWiggle));
+                    dgHistory.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(brushWiggle, 0.6), ggWiggle));
                 }
 
                 iXPos += iWiggleDistance;
             }
 
-            imageHistory.Source = new DrawingImage(dg5);
+            imageHistory.Source = new DrawingImage(dgHistory);
             bTracesDrawn = true;
         }
     }

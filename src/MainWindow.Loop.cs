@@ -57,7 +57,7 @@ namespace Vibro22
                     if (bStartInit)
                     {
                         bStartInit = false;
-                        Init_3_MySettings();
+                        InitFontAndSerialPort();
                     }
 
                     // update settings
@@ -94,7 +94,7 @@ namespace Vibro22
                 case 2:
                     if (checkBoxSendCommandContinuous.IsChecked == true) 
                     { 
-                      if (!bReceiving) BoolSendCommand(); 
+                      if (!bReceiving) SendTextBoxCommand(); 
                     }
                     if (checkBoxGetHeadingContinuous.IsChecked == true)
                     {
@@ -128,10 +128,10 @@ namespace Vibro22
                     break;
 
                 case 3:
-                    var tokens0 = comboWatchUnit.Text.Split(' ');
+                    var sWatchUnit = comboWatchUnit.Text.Split(' ');
                     // The watch unit is taken from the second space-separated token of the combo
                     // text. Text with no space throws here.
-                    if (bNoiseDisplay) { if (!bReceiving) CommandReadPeak(Int32.Parse(tokens0[1]), 2, 0); }
+                    if (bNoiseDisplay) { if (!bReceiving) CommandReadPeak(Int32.Parse(sWatchUnit[1]), 2, 0); }
 
                     if (comboSEG2Store.SelectedIndex == 3)
                     {
@@ -208,7 +208,7 @@ namespace Vibro22
                                 // Example: at 115200 baud iTransmitBit = 86 + 2 = 88, and 10000
                                 // samples give 88 * 20000 / 1000000 = 1 s. Integer division
                                 // truncates, so short sweeps show 0 s.
-                                int iUploadBytes = iTransmitBit * iSamplesToRead * 2 / 1000000;
+                                int iUploadSeconds = iTransmitBit * iSamplesToRead * 2 / 1000000;
 
                                 //send start command to processing unit:
                                 UploadSweep();
@@ -220,7 +220,7 @@ namespace Vibro22
                                     ts1 = DateTime.Now - dtUploadStartZeit;
 
                                     labelprogBar1.Content =
-                                      "uploading sweep (" + iUploadBytes.ToString() + "s) "
+                                      "uploading sweep (" + iUploadSeconds.ToString() + "s) "
                                       + ts1.Minutes.ToString("00") + ":" + ts1.Seconds.ToString("00");
 
                                     bTemp = Check4UploadComplete();
@@ -386,7 +386,7 @@ namespace Vibro22
                         {
                             iShotNumber = 0;
                             iNumberOfTraces2Draw = 0;
-                            dg1.Children.Clear();
+                            dgTraces.Children.Clear();
                         }
                         // Clearing resets the shot and trace counters along with the canvas, so
                         // the next draw starts from the first slot.
@@ -860,9 +860,9 @@ namespace Vibro22
 
             var tokens = comboSettings.Text.Split(' ');     // Id 0
             // The unit ID is the second space-separated token of the selected setting.
-            int to = Int32.Parse(tokens[1]);
+            int iUnit = Int32.Parse(tokens[1]);
 
-            CommandEnable(to);
+            CommandEnable(iUnit);
             buttonEnable.Background = Brushes.LightGray;
         }
         private void ButtonPreview_Click(object sender, RoutedEventArgs e)
@@ -872,18 +872,18 @@ namespace Vibro22
             {
                 iShotNumber = 0;
                 iNumberOfTraces2Draw = 0;
-                dg1.Children.Clear();
+                dgTraces.Children.Clear();
             }
             progressBar1.Value = 0;
-            int iStartSample = 0;
-            int iEndSample = iSamplesToRead;
+            int iBase = 0;
+            int iSampleBytes = iSamplesToRead;
             // The correlation preview reads data set 20 and shows the listening window only.
             if (comboPreview.SelectedIndex == 2)
             {
-                iStartSample = 20;
-                iEndSample = iSweepLagSamples;
+                iBase = 20;
+                iSampleBytes = iSweepLagSamples;
             }
-            byte[,] arr = ReadViewTraces(iStartSample, iEndSample);
+            byte[,] arr = ReadViewTraces(iBase, iSampleBytes);
             DisplayTraces(arr);
             tabControl1.SelectedIndex = 4;//display Result tab on top
         }

@@ -457,7 +457,7 @@ namespace Vibro22
         /// reply that arrives later than that is not logged here. Returns early if the port is
         /// closed or the send fails.
         /// </summary>
-        private void BoolSendCommand()
+        private void SendTextBoxCommand()
         {
             if (!serialPort1.IsOpen)
                 return;
@@ -484,7 +484,7 @@ namespace Vibro22
 
         private void ButtonSetCommand_Click(object sender, RoutedEventArgs e)
         {
-            BoolSendCommand();
+            SendTextBoxCommand();
         }
         private void ButtonPorts_Click(object sender, RoutedEventArgs e)
         {
@@ -833,15 +833,15 @@ namespace Vibro22
 
             bSweepUploadComplete = false;
             bSweepUploading = true;
-            string unit_control = "lc 1 r";
+            string sResetCommand = "lc 1 r";
 
-            SendCommand(unit_control);
-            ComLogCommand(unit_control);
+            SendCommand(sResetCommand);
+            ComLogCommand(sResetCommand);
             string strCommand;
-            string[] temp = comboBoxReferenceSweepUnit.Text.Split(' ');
-            string[] temp1 = comboBoxReferenceSweepChannel.Text.Split(' ');
-            string[] temp2 = comboBoxDownloadUnit.Text.Split(' ');
-            string[] temp3 = comboBoxDownloadSweepNumber.Text.Split(' ');
+            string[] saSweepUnit = comboBoxReferenceSweepUnit.Text.Split(' ');
+            string[] saSweepChannel = comboBoxReferenceSweepChannel.Text.Split(' ');
+            string[] saDownloadUnit = comboBoxDownloadUnit.Text.Split(' ');
+            string[] saSweepNumber = comboBoxDownloadSweepNumber.Text.Split(' ');
 
 
     
@@ -849,11 +849,11 @@ namespace Vibro22
             bool upload = true;
             if (deb == upload)
             {
-                strCommand = "ss " + temp[1] + " " + temp1[1] + " " + temp2[1] + " " + temp3[1] + " " + iSamplesToRead.ToString() + " p";
+                strCommand = "ss " + saSweepUnit[1] + " " + saSweepChannel[1] + " " + saDownloadUnit[1] + " " + saSweepNumber[1] + " " + iSamplesToRead.ToString() + " p";
             }
             else
             {
-                strCommand = "ss " + temp[1] + " " + temp1[1] + " " + temp2[1] + " " + temp3[1] + " " + iSamplesToRead.ToString();
+                strCommand = "ss " + saSweepUnit[1] + " " + saSweepChannel[1] + " " + saDownloadUnit[1] + " " + saSweepNumber[1] + " " + iSamplesToRead.ToString();
             }
             SendCommand(strCommand);
             ComLogCommand(strCommand);
@@ -1052,25 +1052,25 @@ namespace Vibro22
         /// </summary>
         private void ButtonStackCounterIncrement_Click(object sender, RoutedEventArgs e)
         {
-            int temp;
-            int.TryParse(textBoxStackNumber.Text, out temp);
+            int iStackNumber;
+            int.TryParse(textBoxStackNumber.Text, out iStackNumber);
             
-            if (temp > 0 & temp < 16)
+            if (iStackNumber > 0 & iStackNumber < 16)
             {
-                temp++;
-                textBoxStackNumber.Text = temp.ToString();
+                iStackNumber++;
+                textBoxStackNumber.Text = iStackNumber.ToString();
             }
         }
 
         private void ButtonStackCounterDecrement_Click(object sender, RoutedEventArgs e)
         {
-            int temp;
-            int.TryParse(textBoxStackNumber.Text, out temp);
+            int iStackNumber;
+            int.TryParse(textBoxStackNumber.Text, out iStackNumber);
             
-            if (temp > 1 & temp < 17)
+            if (iStackNumber > 1 & iStackNumber < 17)
             {
-                temp--;
-                textBoxStackNumber.Text = temp.ToString();
+                iStackNumber--;
+                textBoxStackNumber.Text = iStackNumber.ToString();
             }
         }
 

@@ -19,13 +19,13 @@ namespace Vibro22
         {
             bTracesDrawn = false;
 
-            string[] cntest1 = Channels2Read();
-            int anCheckCnt = iNumberOfCheckedTraces2Display;
+            string[] sChannels = Channels2Read();
+            int iCheckedTraces = iNumberOfCheckedTraces2Display;
 
             string strSignalLegend = string.Empty;
 
             iShotNumber = 0;
-            iNumberOfTraces2Draw = anCheckCnt;
+            iNumberOfTraces2Draw = iCheckedTraces;
 
             // iShotNumber was just set to 0, so this is always iPreviewTraceWidth + 10.
             int x0 = iShotNumber * iPreviewTraceWidth + iPreviewTraceWidth + 10;
@@ -33,12 +33,12 @@ namespace Vibro22
             Point pointCur, pointPrev, pointRec;
             int iTraceLenSamples = iSweepLagSamples;
 
-            dg4.Children.Clear();
+            dgCorr.Children.Clear();
             for (int n = 0; n < iNumberOfTraces2Draw; n++)
             {
                 int iTrace2Draw = n + 1;
                 byte[] bDisplayTmp = new byte[iTraceLenSamples];
-                int weiv, weih;
+                int iMajorTick, iMinorTick;
 
                 for (int i = 0; i < iTraceLenSamples; i++)
                 {
@@ -50,31 +50,31 @@ namespace Vibro22
                 // read.
                 int iSampleRate = int.Parse(this.comboSampleRate.Text);
 
-                // weiv is the spacing in samples, and so in pixels, between the darker major grid
-                // lines, and weih is the spacing of the lighter minor lines. The legend gives the
-                // time one major spacing covers. For example, at 1000 samples per second, 100
-                // samples is 100 ms; at 48000, weih = 96 / 4 = 24. An unlisted rate falls back to
-                // 125 with an empty legend, so no label text is drawn.
+                // iMajorTick is the spacing in samples, and so in pixels, between the darker major
+                // grid lines, and iMinorTick is the spacing of the lighter minor lines. The legend
+                // gives the time one major spacing covers. For example, at 1000 samples per second,
+                // 100 samples is 100 ms; at 48000, iMinorTick = 96 / 4 = 24. An unlisted rate falls
+                // back to 125 with an empty legend, so no label text is drawn.
                 switch (iSampleRate)
                 {
                     case 250:
-                        weiv = 125; weih = weiv / 5; strSignalLegend = "500 ms"; break;
+                        iMajorTick = 125; iMinorTick = iMajorTick / 5; strSignalLegend = "500 ms"; break;
                     case 500:
-                        weiv = 125; weih = weiv / 5; strSignalLegend = "250 ms"; break;
+                        iMajorTick = 125; iMinorTick = iMajorTick / 5; strSignalLegend = "250 ms"; break;
                     case 1000:
-                        weiv = 100; weih = weiv / 5; strSignalLegend = "100 ms"; break;
+                        iMajorTick = 100; iMinorTick = iMajorTick / 5; strSignalLegend = "100 ms"; break;
                     case 2000:
-                        weiv = 100; weih = weiv / 5; strSignalLegend = "50 ms"; break;
+                        iMajorTick = 100; iMinorTick = iMajorTick / 5; strSignalLegend = "50 ms"; break;
                     case 4000:
-                        weiv = 100; weih = weiv / 5; strSignalLegend = "25 ms"; break;
+                        iMajorTick = 100; iMinorTick = iMajorTick / 5; strSignalLegend = "25 ms"; break;
                     case 8000:
-                        weiv = 80; weih = weiv / 5; strSignalLegend = "10 ms"; break;
+                        iMajorTick = 80; iMinorTick = iMajorTick / 5; strSignalLegend = "10 ms"; break;
                     case 16000:
-                        weiv = 80; weih = weiv / 5; strSignalLegend = "5 ms"; break;
+                        iMajorTick = 80; iMinorTick = iMajorTick / 5; strSignalLegend = "5 ms"; break;
                     case 48000:
-                        weiv = 96; weih = weiv / 4; strSignalLegend = "2 ms"; break;
+                        iMajorTick = 96; iMinorTick = iMajorTick / 4; strSignalLegend = "2 ms"; break;
 
-                    default: weiv = 125; weih = weiv / 5; strSignalLegend = ""; break;
+                    default: iMajorTick = 125; iMinorTick = iMajorTick / 5; strSignalLegend = ""; break;
                 }
 
                 // Truncation only shortens the drawn length. The copy above has already used the
@@ -88,23 +88,23 @@ namespace Vibro22
                 // length.
                 timeGrid.Children.Add(new LineGeometry(new Point(x0, 0), new Point(x0, iTraceLenSamples)));
 
-                for (int y = 0; y < iTraceLenSamples; y += weih)
+                for (int y = 0; y < iTraceLenSamples; y += iMinorTick)
                 {
                     timeGrid.Children.Add(new LineGeometry(
                         new Point(x0 - iPreviewTraceWidth / 2, y), new Point(x0 + iPreviewTraceWidth / 2, y)));
 
                 }
-                dg4.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.DimGray, 0.4), timeGrid));
+                dgCorr.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.DimGray, 0.4), timeGrid));
 
-                GeometryGroup weiGrid = new GeometryGroup();
+                GeometryGroup majorGrid = new GeometryGroup();
 
-                for (int y = 0; y < iTraceLenSamples; y += weiv)
+                for (int y = 0; y < iTraceLenSamples; y += iMajorTick)
                 {
-                    weiGrid.Children.Add(new LineGeometry(
+                    majorGrid.Children.Add(new LineGeometry(
                         new Point(x0 - iPreviewTraceWidth / 2, y), new Point(x0 + iPreviewTraceWidth / 2, y)));
                 }
 
-                dg4.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Black, 0.4), weiGrid));
+                dgCorr.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Black, 0.4), majorGrid));
 
                 // Only the first column, where x0 starts below 100, gets the time-scale label,
                 // placed beside the first major grid line. A wide iPreviewTraceWidth can push even
@@ -119,7 +119,7 @@ namespace Vibro22
                     double em = 13;
                     double strWidth = 0;
 
-                    Point ptlbl = new Point(3, weiv);
+                    Point ptlbl = new Point(3, iMajorTick);
 
                     // Convert the string to an array of glyphs
                     ushort[] glyphIndexes = new ushort[str.Length];
@@ -141,7 +141,7 @@ namespace Vibro22
 
                     // Create a new glyph run and associate it with its Drawing object
                     GlyphRun gr = new GlyphRun(gtf, 0, false, em, glyphIndexes, ptlbl, advanceWidths, null, null, null, null, null, null);
-                    dg4.Children.Add(new GlyphRunDrawing(Brushes.Black, gr));
+                    dgCorr.Children.Add(new GlyphRunDrawing(Brushes.Black, gr));
                 }
 
 
@@ -175,36 +175,36 @@ namespace Vibro22
 
 
 
-                int iIdxFor8RGBsamples;
+                int iColor;
                 // The colour cycles red, green, purple, chocolate by trace number, so trace 5 is
                 // red again. A trace number of 0 or less gives a negative remainder, which matches
                 // no case, and that trace is drawn without its wiggle.
-                iIdxFor8RGBsamples = (iTrace2Draw - 1) % 4;
+                iColor = (iTrace2Draw - 1) % 4;
 
-                switch (iIdxFor8RGBsamples)
+                switch (iColor)
                 {
                     case 0:
                         {
                             GeometryDrawing gd = new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Red, 0.6), geo);
-                            dg4.Children.Add(gd);
+                            dgCorr.Children.Add(gd);
                             break;
                         }
                     case 1:
                         {
                             GeometryDrawing gd = new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Green, 0.6), geo);
-                            dg4.Children.Add(gd);
+                            dgCorr.Children.Add(gd);
                             break;
                         }
                     case 2:
                         {
                             GeometryDrawing gd = new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Purple, 0.6), geo);
-                            dg4.Children.Add(gd);
+                            dgCorr.Children.Add(gd);
                             break;
                         }
                     case 3:
                         {
                             GeometryDrawing gd = new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Chocolate, 0.6), geo);
-                            dg4.Children.Add(gd);
+                            dgCorr.Children.Add(gd);
                             break;
                         }
 
@@ -217,7 +217,7 @@ namespace Vibro22
 
             // The image is rebuilt from the whole drawing group after all traces are added, so
             // each new column shows up only once this call finishes.
-            imageCorr.Source = new DrawingImage(dg4);
+            imageCorr.Source = new DrawingImage(dgCorr);
             progressBar1.IsIndeterminate = false;
             // Tab indices 4, 5 and 6 are the unstacked, stacked and correlation views, so
             // reordering the tabs breaks these switches.
@@ -227,17 +227,17 @@ namespace Vibro22
             // bTracesDrawn stays false while drawing and becomes true only after the image is set.
             // An exception earlier leaves it false.
             bTracesDrawn = true;
-            string[] t3 = comboTriggerUnit.Text.Split(' ');
+            string[] sTriggerUnit = comboTriggerUnit.Text.Split(' ');
             // The trigger unit and then the watch unit are each asked for a peak reading, with
             // arguments 4 and 20. Each combo text must have a second space-separated token that
             // parses as an integer, or Split/Parse throws after the image is already shown.
-            CommandReadPeak(Int32.Parse(t3[1]), 4, 20);
-            string[] t31 = comboWatchUnit.Text.Split(' ');
-            CommandReadPeak(Int32.Parse(t31[1]), 4, 20);
+            CommandReadPeak(Int32.Parse(sTriggerUnit[1]), 4, 20);
+            string[] sWatchUnit = comboWatchUnit.Text.Split(' ');
+            CommandReadPeak(Int32.Parse(sWatchUnit[1]), 4, 20);
         }
 
         /// <summary>
-        /// Appends the checked channels to the unstacked view without clearing dg1, so each call
+        /// Appends the checked channels to the unstacked view without clearing dgTraces, so each call
         /// adds traces to the right of the ones from earlier calls. iShotNumber sets the starting
         /// column and advances by the count of traces drawn.
         /// </summary>
@@ -245,8 +245,8 @@ namespace Vibro22
         {
             bTracesDrawn = false;
 
-            string[] cntest1 = Channels2Read();
-            int anCheckCnt = iNumberOfCheckedTraces2Display;
+            string[] sChannels = Channels2Read();
+            int iCheckedTraces = iNumberOfCheckedTraces2Display;
             string strSignalLegend = string.Empty;
 
             int x0 = iShotNumber * iPreviewTraceWidth + iPreviewTraceWidth + 10;
@@ -258,11 +258,11 @@ namespace Vibro22
             if (this.comboPreview.SelectedIndex == 2) iTraceLenSamples = iSweepLagSamples;
             // The traces are added to the running total, not assigned, which matches the appending
             // behaviour of this view.
-            iNumberOfTraces2Draw += anCheckCnt;
+            iNumberOfTraces2Draw += iCheckedTraces;
 
-            for (int n = 0; n < anCheckCnt; n++)
+            for (int n = 0; n < iCheckedTraces; n++)
             {
-                string item = cntest1[n];
+                string item = sChannels[n];
                 String fixeditem;
                 fixeditem = item.TrimStart();
                 fixeditem = fixeditem.Replace("  ", " ");
@@ -273,7 +273,7 @@ namespace Vibro22
                 int iTrace2Draw = Int32.Parse(trace[1]);
 
                 byte[] bDisplayTmp = new byte[iTraceLenSamples];
-                int weiv, weih;
+                int iMajorTick, iMinorTick;
 
                 for (int i = 0; i < iTraceLenSamples; i++)
                 {
@@ -285,23 +285,23 @@ namespace Vibro22
                 switch (iSampleRate)
                 {
                     case 250:
-                        weiv = 125; weih = weiv / 5; strSignalLegend = "500 ms"; break;
+                        iMajorTick = 125; iMinorTick = iMajorTick / 5; strSignalLegend = "500 ms"; break;
                     case 500:
-                        weiv = 125; weih = weiv / 5; strSignalLegend = "250 ms"; break;
+                        iMajorTick = 125; iMinorTick = iMajorTick / 5; strSignalLegend = "250 ms"; break;
                     case 1000:
-                        weiv = 100; weih = weiv / 5; strSignalLegend = "100 ms"; break;
+                        iMajorTick = 100; iMinorTick = iMajorTick / 5; strSignalLegend = "100 ms"; break;
                     case 2000:
-                        weiv = 100; weih = weiv / 5; strSignalLegend = "50 ms"; break;
+                        iMajorTick = 100; iMinorTick = iMajorTick / 5; strSignalLegend = "50 ms"; break;
                     case 4000:
-                        weiv = 100; weih = weiv / 5; strSignalLegend = "25 ms"; break;
+                        iMajorTick = 100; iMinorTick = iMajorTick / 5; strSignalLegend = "25 ms"; break;
                     case 8000:
-                        weiv = 80; weih = weiv / 5; strSignalLegend = "10 ms"; break;
+                        iMajorTick = 80; iMinorTick = iMajorTick / 5; strSignalLegend = "10 ms"; break;
                     case 16000:
-                        weiv = 80; weih = weiv / 5; strSignalLegend = "5 ms"; break;
+                        iMajorTick = 80; iMinorTick = iMajorTick / 5; strSignalLegend = "5 ms"; break;
                     case 48000:
-                        weiv = 96; weih = weiv / 4; strSignalLegend = "2 ms"; break;
+                        iMajorTick = 96; iMinorTick = iMajorTick / 4; strSignalLegend = "2 ms"; break;
 
-                    default: weiv = 125; weih = weiv / 5; strSignalLegend = ""; break;
+                    default: iMajorTick = 125; iMinorTick = iMajorTick / 5; strSignalLegend = ""; break;
                 }
 
                 if (this.checkBoxTrunkate.IsChecked == true && iTraceLenSamples > 1000) iTraceLenSamples = 1000;
@@ -310,25 +310,25 @@ namespace Vibro22
 
                 timeGrid.Children.Add(new LineGeometry(new Point(x0, 0), new Point(x0, iTraceLenSamples)));
 
-                for (int y = 0; y < iTraceLenSamples; y += weih)
+                for (int y = 0; y < iTraceLenSamples; y += iMinorTick)
                 {
                     timeGrid.Children.Add(new LineGeometry(
                         new Point(x0 - iPreviewTraceWidth / 2, y), new Point(x0 + iPreviewTraceWidth / 2, y)));
 
                 }
-                dg1.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.DimGray, 0.4), timeGrid));
+                dgTraces.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.DimGray, 0.4), timeGrid));
 
-                GeometryGroup weiGrid = new GeometryGroup();
+                GeometryGroup majorGrid = new GeometryGroup();
 
-                for (int y = 0; y < iTraceLenSamples; y += weiv)
+                for (int y = 0; y < iTraceLenSamples; y += iMajorTick)
                 {
-                    weiGrid.Children.Add(new LineGeometry(
+                    majorGrid.Children.Add(new LineGeometry(
                         new Point(x0 - iPreviewTraceWidth / 2, y), new Point(x0 + iPreviewTraceWidth / 2, y)));
 
 
                 }
 
-                dg1.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Black, 0.4), weiGrid));
+                dgTraces.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Black, 0.4), majorGrid));
 
                 if (x0 < 100)
                 { // draw values
@@ -340,7 +340,7 @@ namespace Vibro22
                     double em = 13;
                     double strWidth = 0;
 
-                    Point ptlbl = new Point(3, weiv);
+                    Point ptlbl = new Point(3, iMajorTick);
 
                     // Convert the string to an array of glyphs
                     ushort[] glyphIndexes = new ushort[str.Length];
@@ -358,7 +358,7 @@ namespace Vibro22
 
                     // Create a new glyph run and associate it with its Drawing object
                     GlyphRun gr = new GlyphRun(gtf, 0, false, em, glyphIndexes, ptlbl, advanceWidths, null, null, null, null, null, null);
-                    dg1.Children.Add(new GlyphRunDrawing(Brushes.Black, gr));
+                    dgTraces.Children.Add(new GlyphRunDrawing(Brushes.Black, gr));
                 }
 
 
@@ -385,32 +385,32 @@ namespace Vibro22
                     pointPrev = pointCur;
                 }
 
-                int iIdxFor8RGBsamples;
-                iIdxFor8RGBsamples = (iTrace2Draw - 1) % 4;
-                switch (iIdxFor8RGBsamples)
+                int iColor;
+                iColor = (iTrace2Draw - 1) % 4;
+                switch (iColor)
                 {
                     case 0:
                         {
                             GeometryDrawing gd = new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Red, 0.6), geo);
-                            dg1.Children.Add(gd);
+                            dgTraces.Children.Add(gd);
                             break;
                         }
                     case 1:
                         {
                             GeometryDrawing gd = new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Green, 0.6), geo);
-                            dg1.Children.Add(gd);
+                            dgTraces.Children.Add(gd);
                             break;
                         }
                     case 2:
                         {
                             GeometryDrawing gd = new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Purple, 0.6), geo);
-                            dg1.Children.Add(gd);
+                            dgTraces.Children.Add(gd);
                             break;
                         }
                     case 3:
                         {
                             GeometryDrawing gd = new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Chocolate, 0.6), geo);
-                            dg1.Children.Add(gd);
+                            dgTraces.Children.Add(gd);
                             break;
                         }
 
@@ -421,16 +421,16 @@ namespace Vibro22
                 scroll1.ScrollToRightEnd();
             }
             tabControl1.SelectedIndex = 4; // switch to show unstacked traces
-            image1.Source = new DrawingImage(dg1);
+            image1.Source = new DrawingImage(dgTraces);
 
-            iShotNumber += anCheckCnt;
+            iShotNumber += iCheckedTraces;
             progressBar1.IsIndeterminate = false;
             bTracesDrawn = true;
 
             // Only the watch unit is asked for a peak here, with arguments 3 and 0. The combo text
             // needs an integer as its second space-separated token, e.g. "Unit 5" gives 5.
-            string[] t = comboWatchUnit.Text.Split(' ');
-            CommandReadPeak(Int32.Parse(t[1]), 3, 0);
+            string[] sWatchUnit = comboWatchUnit.Text.Split(' ');
+            CommandReadPeak(Int32.Parse(sWatchUnit[1]), 3, 0);
         }
 
         /// <summary>
@@ -441,12 +441,12 @@ namespace Vibro22
         {
             bTracesDrawn = false;
 
-            string[] cntest1 = Channels2Read();
-            int anCheckCnt = iNumberOfCheckedTraces2Display;
+            string[] sChannels = Channels2Read();
+            int iCheckedTraces = iNumberOfCheckedTraces2Display;
             string strSignalLegend = string.Empty;
 
             iShotNumber = 0;
-            iNumberOfTraces2Draw = anCheckCnt;
+            iNumberOfTraces2Draw = iCheckedTraces;
 
             int x0 = iShotNumber * iPreviewTraceWidth + iPreviewTraceWidth + 10;
 
@@ -461,14 +461,14 @@ namespace Vibro22
 
             // The view is cleared because the device resets its traces whenever new stacking data
             // is requested.
-            dg2.Children.Clear(); // prepare for display new traces from ground. The device resets traces when there is new stacking data request.
+            dgActualTrace.Children.Clear(); // prepare for display new traces from ground. The device resets traces when there is new stacking data request.
 
-            for (int n = 0; n < anCheckCnt; n++)
+            for (int n = 0; n < iCheckedTraces; n++)
             {
                 int iTrace2Draw = n + 1;
 
                 byte[] bDisplayTmp = new byte[iTraceLenSamples];
-                int weiv, weih;
+                int iMajorTick, iMinorTick;
 
                 for (int i = 0; i < iTraceLenSamples; i++)
                 {
@@ -480,23 +480,23 @@ namespace Vibro22
                 switch (iSampleRate)
                 {
                     case 250:
-                        weiv = 125; weih = weiv / 5; strSignalLegend = "500 ms"; break;
+                        iMajorTick = 125; iMinorTick = iMajorTick / 5; strSignalLegend = "500 ms"; break;
                     case 500:
-                        weiv = 125; weih = weiv / 5; strSignalLegend = "250 ms"; break;
+                        iMajorTick = 125; iMinorTick = iMajorTick / 5; strSignalLegend = "250 ms"; break;
                     case 1000:
-                        weiv = 100; weih = weiv / 5; strSignalLegend = "100 ms"; break;
+                        iMajorTick = 100; iMinorTick = iMajorTick / 5; strSignalLegend = "100 ms"; break;
                     case 2000:
-                        weiv = 100; weih = weiv / 5; strSignalLegend = "50 ms"; break;
+                        iMajorTick = 100; iMinorTick = iMajorTick / 5; strSignalLegend = "50 ms"; break;
                     case 4000:
-                        weiv = 100; weih = weiv / 5; strSignalLegend = "25 ms"; break;
+                        iMajorTick = 100; iMinorTick = iMajorTick / 5; strSignalLegend = "25 ms"; break;
                     case 8000:
-                        weiv = 80; weih = weiv / 5; strSignalLegend = "10 ms"; break;
+                        iMajorTick = 80; iMinorTick = iMajorTick / 5; strSignalLegend = "10 ms"; break;
                     case 16000:
-                        weiv = 80; weih = weiv / 5; strSignalLegend = "5 ms"; break;
+                        iMajorTick = 80; iMinorTick = iMajorTick / 5; strSignalLegend = "5 ms"; break;
                     case 48000:
-                        weiv = 96; weih = weiv / 4; strSignalLegend = "2 ms"; break;
+                        iMajorTick = 96; iMinorTick = iMajorTick / 4; strSignalLegend = "2 ms"; break;
 
-                    default: weiv = 125; weih = weiv / 5; strSignalLegend = ""; break;
+                    default: iMajorTick = 125; iMinorTick = iMajorTick / 5; strSignalLegend = ""; break;
                 }
 
                 if (this.checkBoxTrunkate.IsChecked == true && iTraceLenSamples > 1000) iTraceLenSamples = 1000;
@@ -505,23 +505,23 @@ namespace Vibro22
 
                 timeGrid.Children.Add(new LineGeometry(new Point(x0, 0), new Point(x0, iTraceLenSamples)));
 
-                for (int y = 0; y < iTraceLenSamples; y += weih)
+                for (int y = 0; y < iTraceLenSamples; y += iMinorTick)
                 {
                     timeGrid.Children.Add(new LineGeometry(
                         new Point(x0 - iPreviewTraceWidth / 2, y), new Point(x0 + iPreviewTraceWidth / 2, y)));
 
                 }
-                dg2.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.DimGray, 0.4), timeGrid));
+                dgActualTrace.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.DimGray, 0.4), timeGrid));
 
-                GeometryGroup weiGrid = new GeometryGroup();
+                GeometryGroup majorGrid = new GeometryGroup();
 
-                for (int y = 0; y < iTraceLenSamples; y += weiv)
+                for (int y = 0; y < iTraceLenSamples; y += iMajorTick)
                 {
-                    weiGrid.Children.Add(new LineGeometry(
+                    majorGrid.Children.Add(new LineGeometry(
                         new Point(x0 - iPreviewTraceWidth / 2, y), new Point(x0 + iPreviewTraceWidth / 2, y)));
                 }
 
-                dg2.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Black, 0.4), weiGrid));
+                dgActualTrace.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Black, 0.4), majorGrid));
 
 
                 if (x0 < 100)
@@ -532,7 +532,7 @@ namespace Vibro22
                     double em = 13;
                     double strWidth = 0;
 
-                    Point ptlbl = new Point(3, weiv);
+                    Point ptlbl = new Point(3, iMajorTick);
 
                     // Convert the string to an array of glyphs
                     ushort[] glyphIndexes = new ushort[str.Length];
@@ -550,7 +550,7 @@ namespace Vibro22
 
                     // Create a new glyph run and associate it with its Drawing object
                     GlyphRun gr = new GlyphRun(gtf, 0, false, em, glyphIndexes, ptlbl, advanceWidths, null, null, null, null, null, null);
-                    dg2.Children.Add(new GlyphRunDrawing(Brushes.Black, gr));
+                    dgActualTrace.Children.Add(new GlyphRunDrawing(Brushes.Black, gr));
                 }
 
                 GeometryGroup geo = new GeometryGroup();
@@ -576,32 +576,32 @@ namespace Vibro22
                     pointPrev = pointCur;
                 }
 
-                int iIdxFor8RGBsamples;
-                iIdxFor8RGBsamples = (iTrace2Draw - 1) % 4;
-                switch (iIdxFor8RGBsamples)
+                int iColor;
+                iColor = (iTrace2Draw - 1) % 4;
+                switch (iColor)
                 {
                     case 0:
                         {
                             GeometryDrawing gd = new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Red, 0.6), geo);
-                            dg2.Children.Add(gd);
+                            dgActualTrace.Children.Add(gd);
                             break;
                         }
                     case 1:
                         {
                             GeometryDrawing gd = new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Green, 0.6), geo);
-                            dg2.Children.Add(gd);
+                            dgActualTrace.Children.Add(gd);
                             break;
                         }
                     case 2:
                         {
                             GeometryDrawing gd = new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Purple, 0.6), geo);
-                            dg2.Children.Add(gd);
+                            dgActualTrace.Children.Add(gd);
                             break;
                         }
                     case 3:
                         {
                             GeometryDrawing gd = new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Chocolate, 0.6), geo);
-                            dg2.Children.Add(gd);
+                            dgActualTrace.Children.Add(gd);
                             break;
                         }
 
@@ -614,7 +614,7 @@ namespace Vibro22
                 scroll1.ScrollToRightEnd();
             }
             tabControl1.SelectedIndex = 5; // switch to show stacked traces
-            imageActualTrace.Source = new DrawingImage(dg2);
+            imageActualTrace.Source = new DrawingImage(dgActualTrace);
             progressBar1.IsIndeterminate = false;
 
             bTracesDrawn = true;

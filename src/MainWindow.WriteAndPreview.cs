@@ -61,7 +61,7 @@ namespace Vibro22
 
                 // Format code 2 is 32-bit integer and 4 is 32-bit float. Any other selection
                 // leaves the previous iSeg2FormatCode and an empty format string.
-                switch (comboBox1.SelectedIndex)
+                switch (comboBoxSampleFormat.SelectedIndex)
                 {
                     case 0:     //32 bit integer
                         {
@@ -641,7 +641,7 @@ namespace Vibro22
         private void DisplayLive(byte[] bLive)
         {
             System.Windows.Point p1, p2;
-            Double dYStretch, bYGrund, y1, y2, x1, x2;
+            Double dYStretch, dYGrund, y1, y2, x1, x2;
 
 
             Int32 iTraceLength = bLive.Length;        //z.B. 33
@@ -651,11 +651,11 @@ namespace Vibro22
 
 
             dYStretch = dActualHeight / 2.0;           //z.B. 100/2
-            bYGrund = dActualHeight / 2.0;               //z.B 100/2
+            dYGrund = dActualHeight / 2.0;               //z.B 100/2
 
 
             //Hintergrundlinien
-            dg6.Children.Clear();
+            dgLive.Children.Clear();
 
             GeometryGroup myGeometryGrid = new GeometryGroup();
             GeometryGroup myGeometryAchse = new GeometryGroup();
@@ -673,19 +673,19 @@ namespace Vibro22
             p2 = new Point(0, dActualHeight);
             myGeometryAchse.Children.Add(new LineGeometry(p1, p2));
 
-            dg6.Children.Add(myGeometryDrawing);
+            dgLive.Children.Add(myGeometryDrawing);
 
             //Wiggelen
-            p2 = new Point(0, bYGrund);
+            p2 = new Point(0, dYGrund);
 
             for (int i = 0; i < iTraceLength; i++)
             {
                 p1 = p2;                          //x1 , y1 vertausch
 
                 // The cast to SByte turns 255 into -1, so the trace swings on both sides of
-                // bYGrund.
+                // dYGrund.
                 x1 = Convert.ToDouble((SByte)bLive[i]);   //-1+1
-                y1 = x1 + bYGrund;                      //-1*100+50 //
+                y1 = x1 + dYGrund;                      //-1*100+50 //
 
                 x2 = Convert.ToDouble(i) * dXStretch;
                 p2 = new Point(x2, y1);
@@ -695,14 +695,14 @@ namespace Vibro22
 
             GeometryDrawing myGeometryDrawing2 = new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Red, 0.8),
                                                                         myGeometryGrid);
-            dg6.Children.Add(myGeometryDrawing2);
+            dgLive.Children.Add(myGeometryDrawing2);
 
-            imageDisplayLive.Source = new DrawingImage(dg6);
+            imageDisplayLive.Source = new DrawingImage(dgLive);
         }
 
         /// <summary>
         /// Draws each stacked trace as a vertical wiggle one iPreviewTraceWidth apart, with minor
-        /// and major time ticks every dectInMs and scaleInMs samples. One pixel in y is one sample.
+        /// and major time ticks every iMinorTick and iMajorTick samples. One pixel in y is one sample.
         /// </summary>
         private void DisplayStackResultTraces(byte[,] bDisplayTraces)
         {
@@ -724,7 +724,7 @@ namespace Vibro22
                 iSamplesToShow = iSweepLagSamples;
             }
 
-            dg3.Children.Clear();
+            dgStackResult.Children.Clear();
 
             for (int i = 0; i < iTrace1; i++)
             {
@@ -744,15 +744,15 @@ namespace Vibro22
 
                 //Sample Intervals zeichnen
                 int sampleRate = int.Parse(comboSampleRate.Text);
-                int scaleInMs = 125;
-                int dectInMs = scaleInMs / 5;
+                int iMajorTick = 125;
+                int iMinorTick = iMajorTick / 5;
                 string time = string.Empty;
                 switch (sampleRate)
                 {
                     case 250:
                         {
-                            scaleInMs = 125;
-                            dectInMs = scaleInMs / 5;
+                            iMajorTick = 125;
+                            iMinorTick = iMajorTick / 5;
                             time = "500 ms";
                             break;
 
@@ -760,16 +760,16 @@ namespace Vibro22
 
                     case 500:
                         {
-                            scaleInMs = 125;
-                            dectInMs = scaleInMs / 5;
+                            iMajorTick = 125;
+                            iMinorTick = iMajorTick / 5;
                             time = "250 ms";
                             break;
                         }
 
                     case 1000:
                         {
-                            scaleInMs = 100;
-                            dectInMs = scaleInMs / 5;
+                            iMajorTick = 100;
+                            iMinorTick = iMajorTick / 5;
                             time = "100 ms";
                             break;
 
@@ -777,8 +777,8 @@ namespace Vibro22
 
                     case 2000:
                         {
-                            scaleInMs = 100;
-                            dectInMs = scaleInMs / 5;
+                            iMajorTick = 100;
+                            iMinorTick = iMajorTick / 5;
                             time = "50 ms";
                             break;
 
@@ -786,8 +786,8 @@ namespace Vibro22
 
                     case 4000:
                         {
-                            scaleInMs = 100;
-                            dectInMs = scaleInMs / 5;
+                            iMajorTick = 100;
+                            iMinorTick = iMajorTick / 5;
                             time = "25 ms";
                             break;
 
@@ -795,16 +795,16 @@ namespace Vibro22
 
                     case 8000:
                         {
-                            scaleInMs = 80;
-                            dectInMs = scaleInMs / 5;
+                            iMajorTick = 80;
+                            iMinorTick = iMajorTick / 5;
                             time = "10 ms";
                             break;
                         }
 
                     case 16000:
                         {
-                            scaleInMs = 80;
-                            dectInMs = scaleInMs / 5;
+                            iMajorTick = 80;
+                            iMinorTick = iMajorTick / 5;
                             time = "5 ms";
                             break;
 
@@ -814,8 +814,8 @@ namespace Vibro22
                     // are used: 96 / 4 = 24.
                     case 48000:
                         {
-                            scaleInMs = 96;
-                            dectInMs = scaleInMs / 4;
+                            iMajorTick = 96;
+                            iMinorTick = iMajorTick / 4;
                             time = "2 ms";
                             break;
                         }
@@ -828,23 +828,23 @@ namespace Vibro22
                 GeometryGroup myGeometryAchse = new GeometryGroup();
 
                 myGeometryAchse.Children.Add(new LineGeometry(new Point(xPos, 0), new Point(xPos, iSamplesToShow)));
-                // dectInMs must stay above zero or this loop never ends. Unknown sample rates keep
+                // iMinorTick must stay above zero or this loop never ends. Unknown sample rates keep
                 // the defaults 125/25.
-                for (int iSampleCounter = 0; iSampleCounter < iSamplesToShow; iSampleCounter += dectInMs)
+                for (int iSampleCounter = 0; iSampleCounter < iSamplesToShow; iSampleCounter += iMinorTick)
                 {
                     myGeometryAchse.Children.Add(new LineGeometry(new Point(xPos - iPreviewTraceWidth / 2, iSampleCounter),
                                                                   new Point(xPos + iPreviewTraceWidth / 2, iSampleCounter)));
                 }
-                dg3.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.DimGray, 0.4), myGeometryAchse));
+                dgStackResult.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.DimGray, 0.4), myGeometryAchse));
 
                 myGeometryAchse = new GeometryGroup();
-                for (int iSampleCounter = 0; iSampleCounter < iSamplesToShow; iSampleCounter += scaleInMs)
+                for (int iSampleCounter = 0; iSampleCounter < iSamplesToShow; iSampleCounter += iMajorTick)
                 {
                     myGeometryAchse.Children.Add(new LineGeometry(new Point(xPos - iPreviewTraceWidth / 2, iSampleCounter),
                                                                   new Point(xPos + iPreviewTraceWidth / 2, iSampleCounter)));
 
                 }
-                dg3.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Black, 0.4), myGeometryAchse));
+                dgStackResult.Children.Add(new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Black, 0.4), myGeometryAchse));
 
                 //plot the sample rate value
                 if (xPos < 100)
@@ -852,7 +852,7 @@ namespace Vibro22
 
                     string textToWrite = time;
                     double fontSize = 13;
-                    Point baselineOrigin = new Point(3, scaleInMs);
+                    Point baselineOrigin = new Point(3, iMajorTick);
                     double totalWidth = 0;
                     ushort[] glyphIndexes = new ushort[textToWrite.Length];
                     double[] advanceWidths = new double[textToWrite.Length];
@@ -869,7 +869,7 @@ namespace Vibro22
                                                                     advanceWidths, null, null, null, null, null, null);
 
 
-                    dg3.Children.Add(new GlyphRunDrawing(Brushes.Black, glyphRun));
+                    dgStackResult.Children.Add(new GlyphRunDrawing(Brushes.Black, glyphRun));
                 }
 
                 GeometryGroup myGeometryGrid = new GeometryGroup();
@@ -906,35 +906,35 @@ namespace Vibro22
                         {
                             GeometryDrawing myGeometryDrawing = new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Red, 0.6),
                                                                                         myGeometryGrid);
-                            dg3.Children.Add(myGeometryDrawing);
+                            dgStackResult.Children.Add(myGeometryDrawing);
                             break;
                         }
                     case 1:
                         {
                             GeometryDrawing myGeometryDrawing = new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Green, 0.6),
                                                                                         myGeometryGrid);
-                            dg3.Children.Add(myGeometryDrawing);
+                            dgStackResult.Children.Add(myGeometryDrawing);
                             break;
                         }
                     case 2:
                         {
                             GeometryDrawing myGeometryDrawing = new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Purple, 0.6),
                                                                                         myGeometryGrid);
-                            dg3.Children.Add(myGeometryDrawing);
+                            dgStackResult.Children.Add(myGeometryDrawing);
                             break;
                         }
                     case 3:
                         {
                             GeometryDrawing myGeometryDrawing = new GeometryDrawing(Brushes.Blue, new Pen(Brushes.Chocolate, 0.6),
                                                                                         myGeometryGrid);
-                            dg3.Children.Add(myGeometryDrawing);
+                            dgStackResult.Children.Add(myGeometryDrawing);
                             break;
                         }
                 }
                 xPos = xPos + iPreviewTraceWidth;
                 scroll1.ScrollToRightEnd();
             }
-            imageStackResult.Source = new DrawingImage(dg3);
+            imageStackResult.Source = new DrawingImage(dgStackResult);
             progressBar1.IsIndeterminate = false;
             bTracesDrawn = true;
 

@@ -138,11 +138,11 @@ namespace Vibro22
             // byte time
             int iByteTime = 10000000/iBaud +2;
             // timeout
-            string[] Millies = comboBoxReadTolerance.Text.Split(' ');
+            string[] sTolerance = comboBoxReadTolerance.Text.Split(' ');
             // Timeout in ms = time for the expected bytes plus the tolerance from the combo box
             // plus the caller's extra. iByteTime is in units of 0.1 µs (10 bits per byte), e.g. at
             // 115200 baud 86+2=88, so 1000 bytes take 88 ms.
-            iTimeout = (iByteTime * iNumBytes/1000) + int.Parse(Millies[0]) + iMillies;
+            iTimeout = (iByteTime * iNumBytes/1000) + int.Parse(sTolerance[0]) + iMillies;
             string sTimeout,sResult;
             
 
@@ -159,11 +159,11 @@ namespace Vibro22
             progressBar1.Minimum = 0;
             progressBar1.Maximum = iNumBytes;
             // new code, count bytes with CPU Tick time
-            Stopwatch blueTimer = Stopwatch.StartNew();
+            Stopwatch stopWatch = Stopwatch.StartNew();
             long lngMillies = 0;
             do
             {
-                lngMillies = blueTimer.ElapsedMilliseconds;
+                lngMillies = stopWatch.ElapsedMilliseconds;
                 iMillis = System.Convert.ToInt32(lngMillies);
                 if (serialPort1.IsOpen)
                 {
@@ -201,7 +201,7 @@ namespace Vibro22
                 }
             }
             while (lngMillies < iTimeout);
-            blueTimer.Stop();
+            stopWatch.Stop();
             if (bTimeElapsed)
             {
                 sTimeout = (iTimeout).ToString() + " ms timeout! ";
@@ -316,9 +316,9 @@ namespace Vibro22
             {
                 string sChannelNumber = channels[iCntTrace].TrimStart();
                 string sResult = sChannelNumber.Replace("  ", " ");
-                string[] Channeldelay = sResult.Split('\t');
-                int iChannel = int.Parse(Channeldelay[1]);
-                int iUnit = int.Parse(Channeldelay[0]);
+                string[] sUnitChannel = sResult.Split('\t');
+                int iChannel = int.Parse(sUnitChannel[1]);
+                int iUnit = int.Parse(sUnitChannel[0]);
                 // The channel code sent is base*100 + channel, e.g. base 2, channel 5 gives 205.
                 iD = iBase * 100 + iChannel;
                 
@@ -401,40 +401,40 @@ namespace Vibro22
             byte bAddCheck;
             int iCheck;
             string sCommand;
-            int i230 = 1000;
-            int m250 = i230 / 4;
+            int iBlockBytes = 1000;
+            int iBlockSamples = iBlockBytes / 4;
             bReceiving = true;
 
             // Samples are 4 bytes each. The block mode below reads iSamplesToRead/250 blocks, so
             // any remainder under 250 samples is not fetched.
             int iSampleBytes = iSamplesToRead * 4;
             int iReturnedSamples = iSamplesToRead;
-            int iMillies = (iSamplesToRead / 250);
+            int iBlocks = (iSamplesToRead / 250);
             switch (comboSEG2Store.SelectedIndex)
             {
                 case 0:
                     // Store 1
                     iSampleBytes = iSamplesToRead * 4;
                     iReturnedSamples = iSamplesToRead;
-                    iMillies = (iSamplesToRead / 250);
+                    iBlocks = (iSamplesToRead / 250);
                     break;
                 case 1:
                     // Store 2
                     iReturnedSamples = iSamplesToRead;
                     iSampleBytes = iSamplesToRead * 4;
-                    iMillies = (iSamplesToRead / 250);
+                    iBlocks = (iSamplesToRead / 250);
                     if (comboStackSource.SelectedIndex == 2)
                     {
                         iReturnedSamples = iSweepLagSamples;
                         iSampleBytes = iSweepLagSamples * 4;
-                        iMillies = (iSweepLagSamples / 250);
+                        iBlocks = (iSweepLagSamples / 250);
                     }
                     break;
                 case 2:
                     // Store 3
                     iSampleBytes = iSweepLagSamples * 4;
                     iReturnedSamples = iSweepLagSamples;
-                    iMillies = (iSweepLagSamples / 250);
+                    iBlocks = (iSweepLagSamples / 250);
                     break;
                 case 3:
                     // Store 1+2 correlate
@@ -442,13 +442,13 @@ namespace Vibro22
                     {
                         iSampleBytes = iSamplesToRead * 4;
                         iReturnedSamples = iSamplesToRead;
-                        iMillies = (iSamplesToRead / 250);
+                        iBlocks = (iSamplesToRead / 250);
                     }
                     else
                     {
                         iSampleBytes = iSweepLagSamples * 4;
                         iReturnedSamples = iSweepLagSamples;
-                        iMillies = (iSweepLagSamples / 250);
+                        iBlocks = (iSweepLagSamples / 250);
                     }
                     break;
 
@@ -468,7 +468,7 @@ namespace Vibro22
             byte[] byteDataReturned = new byte[iSampleBytes];
 
             byte[] byteMyReciveBuffer = new byte[iSampleBytes+1];
-            byte[] byteDummy = new byte[1000];
+            byte[] byteBlock = new byte[1000];
             
 
 
@@ -486,9 +486,9 @@ namespace Vibro22
             {
                 string sChannelNumber = channels[iCntTrace].TrimStart();
                 string sResult = sChannelNumber.Replace("  ", " ");
-                string[] Channeldelay = sResult.Split('\t');
-                iD = int.Parse(Channeldelay[1]);
-                iUnit = int.Parse(Channeldelay[0]);                
+                string[] sUnitChannel = sResult.Split('\t');
+                iD = int.Parse(sUnitChannel[1]);
+                iUnit = int.Parse(sUnitChannel[0]);                
                 //
                 iChannelPackage = iD;
 
@@ -600,7 +600,7 @@ namespace Vibro22
                     {
                         // by block
                         iErrorCounter = 0;
-                        for (iCheck = 0; iCheck < iMillies; iCheck++)
+                        for (iCheck = 0; iCheck < iBlocks; iCheck++)
                         {
                             
                             sCommand = "rd " + iUnit.ToString() + " " + iChannelPackage.ToString() + " " + sFormat + " 250 " + iCheck.ToString();
@@ -610,17 +610,17 @@ namespace Vibro22
                             int iIndex;
                             // Each block is 250 samples of 4 bytes, so 1000 bytes; block n lands
                             // at byte offset n*1000 of the trace row.
-                            iRecBytes = Wait4ReceivedBytes(i230, 5);
-                            if (iRecBytes == i230)
+                            iRecBytes = Wait4ReceivedBytes(iBlockBytes, 5);
+                            if (iRecBytes == iBlockBytes)
                             {
                                 
-                                serialPort1.Read(byteDummy, 0, i230);
+                                serialPort1.Read(byteBlock, 0, iBlockBytes);
                                 bAddCheck = (byte)0;
-                                for (iLoops = 0; iLoops < i230; iLoops++)
+                                for (iLoops = 0; iLoops < iBlockBytes; iLoops++)
                                 {
-                                    iIndex = iCheck * i230 + iLoops;
-                                    byteSeg2Traces[iCntTrace, iIndex] = byteDummy[iLoops];
-                                    bAddCheck += byteDummy[iLoops];
+                                    iIndex = iCheck * iBlockBytes + iLoops;
+                                    byteSeg2Traces[iCntTrace, iIndex] = byteBlock[iLoops];
+                                    bAddCheck += byteBlock[iLoops];
                                 }
                                 iErrorCounter = 0;
                                 // checksum
@@ -649,9 +649,9 @@ namespace Vibro22
                                 if(iErrorCounter >2)
                                 {
                                    
-                                    for (iLoops = 0; iLoops < i230; iLoops++)
+                                    for (iLoops = 0; iLoops < iBlockBytes; iLoops++)
                                     {
-                                        iIndex = iCheck * i230 + iLoops;
+                                        iIndex = iCheck * iBlockBytes + iLoops;
                                         byteSeg2Traces[iCntTrace, iIndex] = byteEmtyPackage[iLoops];
                                     }
                                     ComLogMessage("Zero-Packet", "\n");
@@ -687,12 +687,12 @@ namespace Vibro22
         byte[] ReadLive()
         {
             string[] Values;
-            string sUnit,sValue,sDataFormat,sComponent,sStride;
-            string sUnit2;
+            string sGain,sValue,sDataFormat,sComponent,sStride;
+            string sUnit;
 
-            sUnit = string.Empty;
+            sGain = string.Empty;
             Values = comboBoxLiveUnit.Text.Split(' ');
-            sUnit2 = Values[1];
+            sUnit = Values[1];
 
 
             Values = comboBoxLiveSamples.Text.Split(' ');
@@ -702,7 +702,7 @@ namespace Vibro22
             sComponent = Values[1];
 
             Values = comboBoxLiveGain.Text.Split(' ');
-            sUnit = Values[1];
+            sGain = Values[1];
             /*
              * Gain * ADC_LIVE_VIEW_X
              * Gain * ADC_LIVE_VIEW_Y
@@ -712,10 +712,10 @@ namespace Vibro22
             sDataFormat = string.Empty;
             // Gain 1, 10, 100 or 1000 maps to format codes 1 to 4; any other gain sends an empty
             // field.
-            if (sUnit == "1")   sDataFormat = "1";
-            if (sUnit == "10")  sDataFormat = "2";
-            if (sUnit == "100") sDataFormat = "3";
-            if (sUnit == "1000") sDataFormat = "4";
+            if (sGain == "1")   sDataFormat = "1";
+            if (sGain == "10")  sDataFormat = "2";
+            if (sGain == "100") sDataFormat = "3";
+            if (sGain == "1000") sDataFormat = "4";
 
             Values = comboBoxLiveStride.Text.Split(' ');
             sStride = Values[1];
@@ -727,7 +727,7 @@ namespace Vibro22
             {
                 return byteDataReturned;
             }
-            string sCommand = "rl " + sUnit2 + " " + sComponent + " " + sDataFormat + " " + sValue + " " + sStride;
+            string sCommand = "rl " + sUnit + " " + sComponent + " " + sDataFormat + " " + sValue + " " + sStride;
             SendCommand(sCommand);
             ComLogCommand(sCommand);
             int iRecBytes = Math.Min(Wait4ReceivedBytes(iBytes, 10), iBytes);
@@ -991,7 +991,7 @@ namespace Vibro22
             
             int iTraceSize = BitConverter.ToInt16(bytesInFile, iDataIndex32 + 2);
             int iStringEnd = BitConverter.ToInt16(bytesInFile, iDataIndex32 + 4);
-            int iNumberofTracesInFile = BitConverter.ToInt32(bytesInFile, iDataIndex32 + 8);
+            int iNumberOfSamplesInFile = BitConverter.ToInt32(bytesInFile, iDataIndex32 + 8);
             iSeg2FormatCodeHistory = BitConverter.ToInt16(bytesInFile, iDataIndex32 + 12);
 
             // The string descriptor chain starts after the trace pointer table; the value read at
@@ -1053,18 +1053,18 @@ namespace Vibro22
 
                 if (sDescription.Contains("SAMPLE_INTERVAL"))
                 {
-                    string[] Mydes = sDescription.Split(' ');
-                    double myMicrosec;
-                    if (Mydes.Length > 1 && Double.TryParse(Mydes[1], NumberStyles.Float | NumberStyles.AllowThousands, nfiUSA, out myMicrosec))
+                    string[] sInterval = sDescription.Split(' ');
+                    double dIntervalSeconds;
+                    if (sInterval.Length > 1 && Double.TryParse(sInterval[1], NumberStyles.Float | NumberStyles.AllowThousands, nfiUSA, out dIntervalSeconds))
                     {
                         // SAMPLE_INTERVAL is in seconds, so its reciprocal is the rate in Hz, e.g.
                         // 0.0000625 gives 16000. Rates that come out near 48000 or 16000 are
                         // snapped to the exact value so rounding in the stored interval does not
                         // give 47999.
-                        double myMillisec = (1.0 / myMicrosec);
-                        if(myMillisec>45000 && myMillisec < 50000) myMillisec = 48000;
-                        if(myMillisec>15870 && myMillisec < 16130) myMillisec = 16000;
-                        iSampleRateInHistoryFiles = (int)myMillisec;
+                        double dRateHz = (1.0 / dIntervalSeconds);
+                        if(dRateHz>45000 && dRateHz < 50000) dRateHz = 48000;
+                        if(dRateHz>15870 && dRateHz < 16130) dRateHz = 16000;
+                        iSampleRateInHistoryFiles = (int)dRateHz;
                     }
                 }
                 
@@ -1083,7 +1083,7 @@ namespace Vibro22
                 return;
             }
 
-            if (iNumbTraces < 0 || iNumberofTracesInFile < 0)
+            if (iNumbTraces < 0 || iNumberOfSamplesInFile < 0)
             {
                 HistoryHeaderError();
                 return;
@@ -1094,7 +1094,7 @@ namespace Vibro22
                 // descriptor size gives the first sample, and the span check requires
                 // (samples-1)*4 bytes there because only samples-1 values are ever read.
                 long lTraceData = (long)BitConverter.ToInt32(bytesInFile, 32 + i * 4) + iTraceSize;
-                if (!HistoryFileSpan(bytesInFile, lTraceData, Math.Max(iNumberofTracesInFile - 1, 0) * 4L))
+                if (!HistoryFileSpan(bytesInFile, lTraceData, Math.Max(iNumberOfSamplesInFile - 1, 0) * 4L))
                 {
                     HistoryHeaderError();
                     return;
@@ -1103,7 +1103,7 @@ namespace Vibro22
             
             iDataIndexInHistoryFiles = new int[iNumbTraces];
             iNumberOfTracesInHistoryFiles = iNumbTraces;
-            iNumberOfSamplesInHistoryFiles = iNumberofTracesInFile;
+            iNumberOfSamplesInHistoryFiles = iNumberOfSamplesInFile;
             //
 
             alllHistoryTraces = new float[iNumberOfSelectedHistoryFiles, iNumberOfTracesInHistoryFiles, iNumberOfSamplesInHistoryFiles];
@@ -1115,9 +1115,9 @@ namespace Vibro22
             // streaming
             for (int i = 0; i < iNumbTraces; i++)
             {
-                int StartFilePos = 32 + i * 4;
-                int LastFilePos = BitConverter.ToInt32(bytesInFile, StartFilePos);
-                iDataIndexInHistoryFiles[i] = LastFilePos + iTraceSize;
+                int iPointerPos = 32 + i * 4;
+                int iTraceDescriptorPos = BitConverter.ToInt32(bytesInFile, iPointerPos);
+                iDataIndexInHistoryFiles[i] = iTraceDescriptorPos + iTraceSize;
                 string aa = iDataIndexInHistoryFiles[i].ToString("X");                
                 comboBoxTraceNumberInHistoryFiles.Items.Add((i + 1).ToString());
             }
@@ -1160,7 +1160,7 @@ namespace Vibro22
             }
             for (int iFile = 0; iFile < iNumberOfSelectedHistoryFiles; iFile++)
             {
-                int iTrace,iByte,iIndex;
+                int iTrace,iSample,iIndex;
                 byte[] bytesInFile;                
 
                 string sHistoryFile = SelectedFileList[iFile];
@@ -1170,16 +1170,16 @@ namespace Vibro22
                     iIndex = iDataIndexInHistoryFiles[iTrace];
                     // Only samples-1 values are read per trace, so the last slot of each trace in
                     // alllHistoryTraces stays 0.
-                    for (iByte = 0; iByte < iNumberOfSamplesInHistoryFiles-1; iByte++)
+                    for (iSample = 0; iSample < iNumberOfSamplesInHistoryFiles-1; iSample++)
                     {
                         // Every history file is read at the offsets taken from the first selected
                         // file, so all selected files must share its layout; a shorter file lands
                         // in the catch below and stops the whole read.
-                        int iCnt = iIndex + iByte * 4;
+                        int iCnt = iIndex + iSample * 4;
                         try
                         {
                             float fData = BitConverter.ToSingle(bytesInFile, iCnt);
-                            alllHistoryTraces[iFile, iTrace, iByte] = fData;
+                            alllHistoryTraces[iFile, iTrace, iSample] = fData;
                         }
                         catch (Exception)
                         {
