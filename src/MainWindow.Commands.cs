@@ -44,7 +44,6 @@ namespace Vibro22
             {
                 // Open document 
                 sExcelFileName = dlg.FileName;
-                string sDataFilePath = System.IO.Path.GetDirectoryName(sExcelFileName);
                 // The chosen path is saved to the settings before Excel is started, so it persists
                 // even if opening fails.
                 MySettings.ExcelRecordingSheet = sExcelFileName;
@@ -99,7 +98,6 @@ namespace Vibro22
             // Uses the same newton conversion as the arm display, current / 3, e.g. -450 gives
             // "150".
             string sNewtonCurrent = (Math.Abs(iLastMotorCurrent) / 3.0).ToString("0", nfiUSA);
-            string sTime = iArmAngle.ToString() + "°  " + sNewtonCurrent + " N";
             string sDepth = dDepth.ToString("0.00", nfiUSA);
             if (xlApp1 == null)
             { // Excel is not installed
@@ -163,7 +161,7 @@ namespace Vibro22
                 ComLogError("echo error");
                 return;
             }
-            string s2 = iBaudRs485.ToString();
+            string s2;
             // Unit addresses above 10 are logged with the RS485 baud rate, and all others with the
             // USB baud rate.
             if (iUnit > 10)

@@ -258,10 +258,8 @@ namespace Vibro22
 
             string[] sListBoxEntry = comboClamping.Text.Split(' ');
             // Builds "co <unit> c", for example "co 5 c" when the clamping combo reads "Unit 5".
-            // The bracketed s2 is built but never sent.
             string s3 = "co " + sListBoxEntry[1] + " c";
 
-            string s2 = "<" + s3 + ">";
             if (!(SendCommand(s3))) return;
             ComLogCommand(s3);
 
@@ -278,8 +276,6 @@ namespace Vibro22
             {
                 Char[] cResponse = new Char[iBytes];
                 serialPort1.Read(cResponse, 0, iBytes);
-                string sResponse = new String(cResponse);
-             
 
                 ComLogTimeMessage("enter compass calibration", "\n");
 
@@ -562,10 +558,8 @@ namespace Vibro22
             iTraceLenghtMs = i;
             // Int32.Parse throws if the combo text is not numeric; that happens outside the try.
             iReadSampleRate = Int32.Parse(comboSampleRate.Text);
-            // Recording length in samples, for example 1000 ms at 1000 Hz gives 1000. sSampToRead
-            // is built but not shown.
+            // Recording length in samples, for example 1000 ms at 1000 Hz gives 1000.
             iSamplesToRead = (i * iReadSampleRate) / 1000; // in ms
-            string sSampToRead = "= " + iSamplesToRead.ToString() + " samples";
 
             try
             {
@@ -606,8 +600,7 @@ namespace Vibro22
         {
             // wer gerade SEG-2 ist wird nicht gezählt
             string[] sTraces = Channels2Write();
-            int iNoTraces = sTraces.Count();
-            iNumberOfTraces = iNoTraces;
+            iNumberOfTraces = sTraces.Count();
             textBoxNumberOfTraces.Text = iNumberOfTraces.ToString();
         } // ende labelNOT_MouseUp
 
@@ -616,8 +609,7 @@ namespace Vibro22
             if (bReceiving) return;
 
             textBoxPermanentSettings.Text = "";
-            ComboBoxItem cb = new ComboBoxItem();
-            cb = (ComboBoxItem)(comboBoxFlashSettings.SelectedItem);
+            ComboBoxItem cb = (ComboBoxItem)comboBoxFlashSettings.SelectedItem;
             if (cb == null) return;
 
             string[] sWatchUnit = comboBoxUnitPermanentSettings.Text.Split(' ');
@@ -650,9 +642,7 @@ namespace Vibro22
         {
             if (bReceiving) return;
 
-            ComboBoxItem cb = new ComboBoxItem();
-
-            cb = (ComboBoxItem)(comboBoxFlashSettings.SelectedItem);
+            ComboBoxItem cb = (ComboBoxItem)comboBoxFlashSettings.SelectedItem;
             if (cb == null) return;
 
             string[] sWatchUnit = comboBoxUnitPermanentSettings.Text.Split(' ');

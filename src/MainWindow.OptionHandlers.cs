@@ -51,9 +51,7 @@ namespace Vibro22
             this.dLengthReference = dLengthReference;   // kept for the settings
             // When the up/down box is checked, the sign is flipped, so 5000 pulses over 2.5 m is
             // stored as -2000. An unchecked or indeterminate box keeps the positive value.
-            bool? temp = checkUpDownCounter.IsChecked;
-            bool up = true;
-            if (temp == up)
+            if (checkUpDownCounter.IsChecked == true)
             {
                 dPulsesPerMeter = (dEncoderPulses / dLengthReference) * -1;
             }
@@ -264,9 +262,7 @@ namespace Vibro22
 
         private void ButtonNewComLog_Click(object sender, RoutedEventArgs e)
         {
-            bool? temp = checkComLog.IsChecked;
-            bool yes = true;
-            if (temp == yes)
+            if (checkComLog.IsChecked == true)
             {
                 NewComlogFile();
             }
@@ -398,9 +394,7 @@ namespace Vibro22
                 {
                     CheckBox cb = (CheckBox)o;
 
-                    bool? temp = cb.IsChecked;
-                    bool bTemp = temp == true;
-                    if (bTemp == true)
+                    if (cb.IsChecked == true)
                     {
                         cb.IsChecked = false;
                     }
@@ -845,9 +839,7 @@ namespace Vibro22
 
 
     
-            bool? deb = checkUploadSweepPackets.IsChecked;
-            bool upload = true;
-            if (deb == upload)
+            if (checkUploadSweepPackets.IsChecked == true)
             {
                 strCommand = "ss " + saSweepUnit[1] + " " + saSweepChannel[1] + " " + saDownloadUnit[1] + " " + saSweepNumber[1] + " " + iSamplesToRead.ToString() + " p";
             }
@@ -950,12 +942,10 @@ namespace Vibro22
 
         private void TextBoxDepth_TextInput(object sender, TextCompositionEventArgs e)
         {
-            string temp = textBoxDepthCounter.Text;
         }
 
         private void TextBoxDepth_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            string temp = textBoxDepthCounter.Text;
         }
 
         private void ButtonSetDepth_Click(object sender, RoutedEventArgs e)
@@ -1076,7 +1066,7 @@ namespace Vibro22
 
         public void Dispose()
         {
-            ((IDisposable)Window1).Dispose();
+            Window1.Dispose();
         }
     }
 }

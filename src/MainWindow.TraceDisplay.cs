@@ -19,7 +19,7 @@ namespace Vibro22
         {
             bTracesDrawn = false;
 
-            string[] sChannels = Channels2Read();
+            Channels2Read();
             int iCheckedTraces = iNumberOfCheckedTraces2Display;
 
             string strSignalLegend = string.Empty;
@@ -117,7 +117,6 @@ namespace Vibro22
 
                     // Define the size of the text
                     double em = 13;
-                    double strWidth = 0;
 
                     Point ptlbl = new Point(3, iMajorTick);
 
@@ -136,7 +135,6 @@ namespace Vibro22
                         // font size.
                         double width = gtf.AdvanceWidths[glyphIndex] * em;
                         advanceWidths[i] = width;
-                        strWidth += width;
                     }
 
                     // Create a new glyph run and associate it with its Drawing object
@@ -146,10 +144,6 @@ namespace Vibro22
 
 
                 GeometryGroup geo = new GeometryGroup();
-
-                int iWie0, iWie;
-                iWie0 = (x0 - iPreviewWiggleWidth / 2);
-                iWie = iWie0 + iPreviewWiggleWidth;
 
                 pointPrev = new Point(x0, 0);
 
@@ -338,7 +332,6 @@ namespace Vibro22
 
                     // Define the size of the text
                     double em = 13;
-                    double strWidth = 0;
 
                     Point ptlbl = new Point(3, iMajorTick);
 
@@ -353,7 +346,6 @@ namespace Vibro22
 
                         double width = gtf.AdvanceWidths[glyphIndex] * em;
                         advanceWidths[i] = width;
-                        strWidth += width;
                     }
 
                     // Create a new glyph run and associate it with its Drawing object
@@ -363,10 +355,6 @@ namespace Vibro22
 
 
                 GeometryGroup geo = new GeometryGroup();
-
-                int iWie0, iWie;
-                iWie0 = (x0 - iPreviewWiggleWidth / 2);
-                iWie = iWie0 + iPreviewWiggleWidth;
 
                 pointPrev = new Point(x0, 0);
 
@@ -441,7 +429,7 @@ namespace Vibro22
         {
             bTracesDrawn = false;
 
-            string[] sChannels = Channels2Read();
+            Channels2Read();
             int iCheckedTraces = iNumberOfCheckedTraces2Display;
             string strSignalLegend = string.Empty;
 
@@ -530,7 +518,6 @@ namespace Vibro22
 
                     // Define the size of the text
                     double em = 13;
-                    double strWidth = 0;
 
                     Point ptlbl = new Point(3, iMajorTick);
 
@@ -545,7 +532,6 @@ namespace Vibro22
 
                         double width = gtf.AdvanceWidths[glyphIndex] * em;
                         advanceWidths[i] = width;
-                        strWidth += width;
                     }
 
                     // Create a new glyph run and associate it with its Drawing object
@@ -554,10 +540,6 @@ namespace Vibro22
                 }
 
                 GeometryGroup geo = new GeometryGroup();
-
-                int iWie0, iWie;
-                iWie0 = (x0 - iPreviewWiggleWidth / 2);
-                iWie = iWie0 + iPreviewWiggleWidth;
 
                 pointPrev = new Point(x0, 0);
 

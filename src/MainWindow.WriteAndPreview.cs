@@ -257,10 +257,6 @@ namespace Vibro22
                 byte[] encodedBytes;
                 byte[] traceInBytes;
 
-                DateTime currentTimestamp = DateTime.Now;
-                String sCurrentDate = currentTimestamp.ToString("yyMMdd");
-                String sCurrentTime = currentTimestamp.ToString("HHmmss");
-
                 //SEG2 Header start
                 //
                 int iDescriptorSize = 32;                                                   //1. SEG2 Descriptor, fest, 32 byte, Pointer auf trace1, und 1. Trace Block Descriptor 
@@ -295,14 +291,14 @@ namespace Vibro22
 
                 // Fixed SEG-2 file descriptor start; the first Int32 holds the block id and
                 // revision. Readers reject the file if this word changes.
-                myBinaryWriter.Write((Int32)0x13a55);                                                           //4 Byte 80469           fest, Anfang
+                myBinaryWriter.Write(0x13a55);                                                           //4 Byte 80469           fest, Anfang
                 // Low 16 bits give the size of the trace pointer table in bytes (4 per trace) and
                 // the high 16 bits the trace count. For example, 4 traces give 16 + (4 << 16).
-                myBinaryWriter.Write((Int32)(iNumberOfCheckedSeg2Traces * 4 + (iNumberOfCheckedSeg2Traces << 16)));   // 4 trace * 4 + (4 trace << 16)    map table
+                myBinaryWriter.Write(iNumberOfCheckedSeg2Traces * 4 + (iNumberOfCheckedSeg2Traces << 16));   // 4 trace * 4 + (4 trace << 16)    map table
                 // Together with the next word this fixes the string terminator and line terminator
                 // bytes that the header strings rely on; keep both words unchanged.
-                myBinaryWriter.Write((Int32)0x2000001);
-                myBinaryWriter.Write((Int32)0xa0d);                                                             //       2573
+                myBinaryWriter.Write(0x2000001);
+                myBinaryWriter.Write(0xa0d);                                                             //       2573
 
                 // These two Int64 zeros fill the descriptor out to its fixed 32 bytes (4 Int32 + 2
                 // Int64), so the pointer table starts at byte 32 as iDescriptorSize assumes.
@@ -317,7 +313,7 @@ namespace Vibro22
                     // samples trace 0 starts at 512 and trace 1 at 512 + 512 + 4000 = 5024.
                     var lBegin = iDescriptorSize + iHeaderStrings + iPadding1 + (iTraceDescriptorSize + iPadding2 + iByteToSave) * (j);
 
-                    myBinaryWriter.Write((Int32)lBegin);          //file position of trace j
+                    myBinaryWriter.Write(lBegin);          //file position of trace j
                     lBegins[j] = lBegin;
                 }
                 //------------------------------------------------------------------------------------
@@ -422,8 +418,6 @@ namespace Vibro22
                 for (int i = 0; i < iNumberOfCheckedSeg2Traces; i++)
                 {
 
-                    long myPosition2 = myBinaryWriter.Seek(0, SeekOrigin.Current);
-
                     // Trace descriptor block id; the block size below must equal the 512 used in
                     // the offset grid.
                     myBinaryWriter.Write((Int16)0x4422);    //common hardware trace descriptor header
@@ -431,8 +425,8 @@ namespace Vibro22
 
 
                     myBinaryWriter.Write((Int16)(iTraceDescriptorSize + iPadding2));            //total block size
-                    myBinaryWriter.Write((Int32)(iSamplesToSave * 4));                         //data block size
-                    myBinaryWriter.Write((Int32)(iSamplesToSave));                             //fixed
+                    myBinaryWriter.Write(iSamplesToSave * 4);                         //data block size
+                    myBinaryWriter.Write(iSamplesToSave);                             //fixed
 
                     // iSeg2FormatCode is an int, so this writes 4 bytes. With the block id, two
                     // sizes and the sample count this makes 16 bytes, and the two Int64 zeros
@@ -641,7 +635,7 @@ namespace Vibro22
         private void DisplayLive(byte[] bLive)
         {
             System.Windows.Point p1, p2;
-            Double dYStretch, dYGrund, y1, y2, x1, x2;
+            Double dYGrund, y1, x1, x2;
 
 
             Int32 iTraceLength = bLive.Length;        //z.B. 33
@@ -650,7 +644,6 @@ namespace Vibro22
             Double dXStretch = dActualWidth / iTraceLength;
 
 
-            dYStretch = dActualHeight / 2.0;           //z.B. 100/2
             dYGrund = dActualHeight / 2.0;               //z.B 100/2
 
 
@@ -708,7 +701,7 @@ namespace Vibro22
         {
             bTracesDrawn = false;
 
-            string[] s = Channels2Read();
+            Channels2Read();
 
             Int32 iTrace1 = iNumberOfCheckedTraces2Display;
             iShotNumber = 0;
@@ -853,7 +846,6 @@ namespace Vibro22
                     string textToWrite = time;
                     double fontSize = 13;
                     Point baselineOrigin = new Point(3, iMajorTick);
-                    double totalWidth = 0;
                     ushort[] glyphIndexes = new ushort[textToWrite.Length];
                     double[] advanceWidths = new double[textToWrite.Length];
                     for (int n = 0; n < textToWrite.Length; n++)
@@ -862,7 +854,6 @@ namespace Vibro22
                         glyphIndexes[n] = glyphIndex;
                         double width = gtf.AdvanceWidths[glyphIndex] * fontSize;
                         advanceWidths[n] = width;
-                        totalWidth += width;
                     }
 
                     GlyphRun glyphRun = new GlyphRun(gtf, 0, false, fontSize, glyphIndexes, baselineOrigin,
@@ -873,17 +864,12 @@ namespace Vibro22
                 }
 
                 GeometryGroup myGeometryGrid = new GeometryGroup();
-                int x1 = xPos - iPreviewWiggleWidth / 2;
-                int x2 = x1 + iPreviewWiggleWidth;
-
                 p2 = new Point(xPos, 0);
                 for (int j = 0; j < iSamplesToShow - 1; j++)
                 {
-                    byte tempOut;
-                    tempOut = Data[j];
                     // Signed amplitude scaled to the wiggle width: -128..127 maps to about half
                     // the width either side, for example 64 with width 40 moves 10 pixels.
-                    int xPos2 = (SByte)tempOut * iPreviewWiggleWidth / 256 + xPos;          //zentral + amplitude
+                    int xPos2 = (SByte)Data[j] * iPreviewWiggleWidth / 256 + xPos;          //zentral + amplitude
 
 
                     p1 = p2;

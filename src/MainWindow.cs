@@ -208,8 +208,7 @@ namespace Vibro22
             }
             else
             {
-                int tmp1 = MySettings.ListBaudRateRS485.Count;
-                for (int i1 = 0; i1 < tmp1; i1++)
+                for (int i1 = 0; i1 < MySettings.ListBaudRateRS485.Count; i1++)
                 {
                     // The unit takes its RS485 rate as a multiple of 1200, e.g. 9600 / 1200 = 8
                     // and 14400 / 1200 = 12. A list entry that does not divide evenly is truncated
@@ -310,8 +309,7 @@ namespace Vibro22
                     serialPort1.Open();
                     ComLogMessage("try open " + serialPort1.PortName, "\n");
                      // sweep and wait   
-                    int i5 = (MySettings.ListBaudRateUSB.Count);
-                    for (i4 = 0; i4 < i5; i4++)
+                    for (i4 = 0; i4 < MySettings.ListBaudRateUSB.Count; i4++)
                     {
                         serialPort1.BaudRate = Int32.Parse(MySettings.ListBaudRateUSB[i4]);
                         ComLogMessage("baud:" + serialPort1.BaudRate.ToString(), " ");

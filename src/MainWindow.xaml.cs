@@ -133,7 +133,7 @@ namespace Vibro22
         #region SerialCommands Wait4ReceivedBytes()
         int Wait4ReceivedBytes(int iNumBytes,int iMillies)
         {
-            int iRecBytes,iTimeout,iMillis1,iMillis,iMillisToEnd,iCnt;
+            int iRecBytes,iTimeout,iMillis1,iMillis;
             int iBaud = int.Parse(comboBaudRS485.Text);
             // byte time
             int iByteTime = 10000000/iBaud +2;
@@ -173,7 +173,6 @@ namespace Vibro22
                 {
                     iRecBytes = 0;
                 }                            
-                iCnt = 0;
                 // UI refresh and DoEvents only run when the elapsed ms is a multiple of 16,
                 // keeping the busy loop responsive without redrawing every pass.
                 iMillis1 = iMillis % 16;
@@ -189,7 +188,6 @@ namespace Vibro22
                     bTimeElapsed = true;
                     if (iMillis1 == 0)
                     {
-                        iMillisToEnd = iTimeout - iCnt;
                         ts1 = (DateTime.Now - dtStartZeit);
                         labelStatusBar.Content = " read data " + ts1.Minutes.ToString("00") + ":" + ts1.Seconds.ToString("00");
                         progressBar1.Value = iRecBytes;
@@ -222,7 +220,7 @@ namespace Vibro22
             string sCommand,strInput;
             int iBytes;
             byte cb = 255;
-            byte bCheck = (byte)0;
+            byte bCheck = 0;
             
             if (!serialPort1.IsOpen)
             {
@@ -249,7 +247,7 @@ namespace Vibro22
             serialPort1.Read(arrInput_char, 0, iBytes);
 
             // A leading NUL byte in the reply is dropped before the number is parsed.
-            int icheck = (int)arrInput_char[0];
+            int icheck = arrInput_char[0];
             if (icheck == 0)
             {
                 strInput = new string(arrInput_char, 1, iBytes-1);
@@ -329,7 +327,7 @@ namespace Vibro22
                 //
                 for (int i=0; i< iSampleBytes; i++)
                 {
-                    byteViewTraces[iCntTrace,i] = (byte)0;
+                    byteViewTraces[iCntTrace,i] = 0;
                 }
 
                 if (!serialPort1.IsOpen)
@@ -354,7 +352,7 @@ namespace Vibro22
                 }
 
                 // Checksum
-                bAddCheck = (byte)0;
+                bAddCheck = 0;
                 for (iLoops = 0; iLoops < iRecBytes; iLoops++)
                 {
                     byteViewTraces[iCntTrace, iLoops] = byteDataReturned[iLoops];
@@ -363,7 +361,7 @@ namespace Vibro22
                 }
                 if (checkUseChecksum.IsChecked == true)
                 {
-                    iCheck = (int)ReadCheckSum(iUnit);
+                    iCheck = ReadCheckSum(iUnit);
                     if (iCheck == bAddCheck)
                     {
                         ComLogMessage(" ok", "\n");
@@ -561,7 +559,7 @@ namespace Vibro22
                         {
                             for (int i = 0; i < iSampleBytes; i++)
                             {
-                                byteDataReturned[i] = (byte)0;                            
+                                byteDataReturned[i] = 0;                            
                             }                        
                             ComLogMessage("Zero-Packet", "\n");
                             iErrorZero++;
@@ -574,7 +572,7 @@ namespace Vibro22
 
 
                         // check
-                        bAddCheck = (byte)0;
+                        bAddCheck = 0;
                         for (iLoops = 0; iLoops < iSampleBytes; iLoops++)
                         {
                             byteSeg2Traces[iCntTrace, iLoops] = byteDataReturned[iLoops];
@@ -615,7 +613,7 @@ namespace Vibro22
                             {
                                 
                                 serialPort1.Read(byteBlock, 0, iBlockBytes);
-                                bAddCheck = (byte)0;
+                                bAddCheck = 0;
                                 for (iLoops = 0; iLoops < iBlockBytes; iLoops++)
                                 {
                                     iIndex = iCheck * iBlockBytes + iLoops;
@@ -978,8 +976,6 @@ namespace Vibro22
                 HistoryHeaderError();
                 return;
             }
-            int iCode81 = BitConverter.ToInt16(bytesInFile, 0);
-            int iCode32 = BitConverter.ToInt16(bytesInFile, 2);
             int iNumbEXTStrings = BitConverter.ToInt16(bytesInFile, 4);
             int iNumbTraces = BitConverter.ToInt16(bytesInFile, 6);
             int iDataIndex32 = BitConverter.ToInt32(bytesInFile, 32);
@@ -990,7 +986,6 @@ namespace Vibro22
             }
             
             int iTraceSize = BitConverter.ToInt16(bytesInFile, iDataIndex32 + 2);
-            int iStringEnd = BitConverter.ToInt16(bytesInFile, iDataIndex32 + 4);
             int iNumberOfSamplesInFile = BitConverter.ToInt32(bytesInFile, iDataIndex32 + 8);
             iSeg2FormatCodeHistory = BitConverter.ToInt16(bytesInFile, iDataIndex32 + 12);
 
@@ -1118,7 +1113,6 @@ namespace Vibro22
                 int iPointerPos = 32 + i * 4;
                 int iTraceDescriptorPos = BitConverter.ToInt32(bytesInFile, iPointerPos);
                 iDataIndexInHistoryFiles[i] = iTraceDescriptorPos + iTraceSize;
-                string aa = iDataIndexInHistoryFiles[i].ToString("X");                
                 comboBoxTraceNumberInHistoryFiles.Items.Add((i + 1).ToString());
             }
             // set..
