@@ -651,15 +651,15 @@ namespace Vibro22
             if (!bParse)
             {
                 iTemp = 0;
-                textBoxExcelRowCounter.Text = "41";
+                textBoxExcelRowCounter.Text = StartExcelRow.ToString();
             }
             if (iTemp > 9999)
             {
                 iTemp = 9999;
             }
-            if (iTemp < 41)
+            if (iTemp < StartExcelRow)
             {
-                iTemp = 41;
+                iTemp = StartExcelRow;
             }
             CurrentExcelRow = iTemp;
 
@@ -685,9 +685,9 @@ namespace Vibro22
             if (!bExcelSheetOpen)
                 return;
             int iTemp = CurrentExcelRow;
-            if (iTemp < 42)
+            if (iTemp <= StartExcelRow)
             {
-                iTemp = 41;
+                iTemp = StartExcelRow;
             }
             else
             {

@@ -407,32 +407,32 @@ namespace Vibro22
             // any remainder under 250 samples is not fetched.
             int iSampleBytes = iSamplesToRead * 4;
             int iReturnedSamples = iSamplesToRead;
-            int iBlocks = (iSamplesToRead / 250);
+            int iBlocks = (iSamplesToRead / iBlockSamples);
             switch (comboSEG2Store.SelectedIndex)
             {
                 case 0:
                     // Store 1
                     iSampleBytes = iSamplesToRead * 4;
                     iReturnedSamples = iSamplesToRead;
-                    iBlocks = (iSamplesToRead / 250);
+                    iBlocks = (iSamplesToRead / iBlockSamples);
                     break;
                 case 1:
                     // Store 2
                     iReturnedSamples = iSamplesToRead;
                     iSampleBytes = iSamplesToRead * 4;
-                    iBlocks = (iSamplesToRead / 250);
+                    iBlocks = (iSamplesToRead / iBlockSamples);
                     if (comboStackSource.SelectedIndex == 2)
                     {
                         iReturnedSamples = iSweepLagSamples;
                         iSampleBytes = iSweepLagSamples * 4;
-                        iBlocks = (iSweepLagSamples / 250);
+                        iBlocks = (iSweepLagSamples / iBlockSamples);
                     }
                     break;
                 case 2:
                     // Store 3
                     iSampleBytes = iSweepLagSamples * 4;
                     iReturnedSamples = iSweepLagSamples;
-                    iBlocks = (iSweepLagSamples / 250);
+                    iBlocks = (iSweepLagSamples / iBlockSamples);
                     break;
                 case 3:
                     // Store 1+2 correlate
@@ -440,13 +440,13 @@ namespace Vibro22
                     {
                         iSampleBytes = iSamplesToRead * 4;
                         iReturnedSamples = iSamplesToRead;
-                        iBlocks = (iSamplesToRead / 250);
+                        iBlocks = (iSamplesToRead / iBlockSamples);
                     }
                     else
                     {
                         iSampleBytes = iSweepLagSamples * 4;
                         iReturnedSamples = iSweepLagSamples;
-                        iBlocks = (iSweepLagSamples / 250);
+                        iBlocks = (iSweepLagSamples / iBlockSamples);
                     }
                     break;
 
@@ -466,7 +466,7 @@ namespace Vibro22
             byte[] byteDataReturned = new byte[iSampleBytes];
 
             byte[] byteMyReciveBuffer = new byte[iSampleBytes+1];
-            byte[] byteBlock = new byte[1000];
+            byte[] byteBlock = new byte[iBlockBytes];
             
 
 
@@ -601,7 +601,7 @@ namespace Vibro22
                         for (iCheck = 0; iCheck < iBlocks; iCheck++)
                         {
                             
-                            sCommand = "rd " + iUnit.ToString() + " " + iChannelPackage.ToString() + " " + sFormat + " 250 " + iCheck.ToString();
+                            sCommand = "rd " + iUnit.ToString() + " " + iChannelPackage.ToString() + " " + sFormat + " " + iBlockSamples.ToString() + " " + iCheck.ToString();
                             SendCommand(sCommand);
                             ComLogCommand(sCommand);
                             iLoopNumber = iCheck;
