@@ -219,19 +219,19 @@ namespace Vibro22
         {
             string sCommand,strInput;
             int iBytes;
-            byte cb = 255;
+            byte bChecksum = 255;
             byte bCheck = 0;
             
             if (!serialPort1.IsOpen)
             {
                 ComLogError("serial port closed");
                 if (checkBoxSoundError.IsChecked == true) System.Media.SystemSounds.Asterisk.Play();
-                return cb;
+                return bChecksum;
             }
             sCommand = "rc "+iUnit.ToString();
             if (!SendCommand(sCommand))
             {
-                return cb;    
+                return bChecksum;    
             }
             ComLogCommand(sCommand);
             System.Threading.Thread.Sleep(10);
@@ -240,7 +240,7 @@ namespace Vibro22
             {
                 ComLogMessage(" ? ", "");
                 if (checkBoxSoundError.IsChecked == true) System.Media.SystemSounds.Asterisk.Play();
-                return cb;
+                return bChecksum;
             }
 
             char[] arrInput_char = new char[iBytes];
@@ -263,7 +263,7 @@ namespace Vibro22
             {
                 ComLogMessage("echo error", "");
                 if (checkBoxSoundError.IsChecked == true) System.Media.SystemSounds.Asterisk.Play();
-                return cb;
+                return bChecksum;
             }
             // Returns 255 on any failure or unparsable text, so a real checksum of 255 cannot be
             // told apart from an error.
@@ -271,10 +271,10 @@ namespace Vibro22
             
             if(bConvert)
             {
-                cb = bCheck;
+                bChecksum = bCheck;
             }
 
-            return cb;
+            return bChecksum;
        }
         #endregion
         // send to get Data
@@ -685,7 +685,7 @@ namespace Vibro22
         byte[] ReadLive()
         {
             string[] Values;
-            string sGain,sValue,sDataFormat,sComponent,sStride;
+            string sGain,sSamples,sDataFormat,sComponent,sStride;
             string sUnit;
 
             sGain = string.Empty;
@@ -694,7 +694,7 @@ namespace Vibro22
 
 
             Values = comboBoxLiveSamples.Text.Split(' ');
-            sValue = Values[0];
+            sSamples = Values[0];
 
             Values = comboBoxLiveComponent.Text.Split(' ');
             sComponent = Values[1];
@@ -719,19 +719,19 @@ namespace Vibro22
             sStride = Values[1];
             // send
             // rl unit component format samples stride
-            int iBytes = Convert.ToInt32(sValue);
+            int iBytes = Convert.ToInt32(sSamples);
             byte[] byteDataReturned = new byte[iBytes];
             if (!serialPort1.IsOpen)
             {
                 return byteDataReturned;
             }
-            string sCommand = "rl " + sUnit + " " + sComponent + " " + sDataFormat + " " + sValue + " " + sStride;
+            string sCommand = "rl " + sUnit + " " + sComponent + " " + sDataFormat + " " + sSamples + " " + sStride;
             SendCommand(sCommand);
             ComLogCommand(sCommand);
             int iRecBytes = Math.Min(Wait4ReceivedBytes(iBytes, 10), iBytes);
             if (iBytes != iRecBytes)
             {
-                string sErrors = iRecBytes.ToString() + " of" + sValue;
+                string sErrors = iRecBytes.ToString() + " of" + sSamples;
                 ComLogError(sErrors);
             }
             // The buffer is sized from the sample count, so one byte is expected per sample; bytes
