@@ -291,14 +291,14 @@ namespace Vibro22
 
                 // Fixed SEG-2 file descriptor start; the first Int32 holds the block id and
                 // revision. Readers reject the file if this word changes.
-                myBinaryWriter.Write(0x13a55);                                                           //4 Byte 80469           fest, Anfang
+                myBinaryWriter.Write(0x13a55);                                                                  //4 Byte 80469           fest, Anfang
                 // Low 16 bits give the size of the trace pointer table in bytes (4 per trace) and
                 // the high 16 bits the trace count. For example, 4 traces give 16 + (4 << 16).
-                myBinaryWriter.Write(iNumberOfCheckedSeg2Traces * 4 + (iNumberOfCheckedSeg2Traces << 16));   // 4 trace * 4 + (4 trace << 16)    map table
+                myBinaryWriter.Write(iNumberOfCheckedSeg2Traces * 4 + (iNumberOfCheckedSeg2Traces << 16));            // 4 trace * 4 + (4 trace << 16)    map table
                 // Together with the next word this fixes the string terminator and line terminator
                 // bytes that the header strings rely on; keep both words unchanged.
                 myBinaryWriter.Write(0x2000001);
-                myBinaryWriter.Write(0xa0d);                                                             //       2573
+                myBinaryWriter.Write(0xa0d);                                                                    //       2573
 
                 // These two Int64 zeros fill the descriptor out to its fixed 32 bytes (4 Int32 + 2
                 // Int64), so the pointer table starts at byte 32 as iDescriptorSize assumes.
@@ -313,7 +313,7 @@ namespace Vibro22
                     // samples trace 0 starts at 512 and trace 1 at 512 + 512 + 4000 = 5024.
                     var lBegin = iDescriptorSize + iHeaderStrings + iPadding1 + (iTraceDescriptorSize + iPadding2 + iByteToSave) * (j);
 
-                    myBinaryWriter.Write(lBegin);          //file position of trace j
+                    myBinaryWriter.Write(lBegin);                 //file position of trace j
                     lBegins[j] = lBegin;
                 }
                 //------------------------------------------------------------------------------------
@@ -425,8 +425,8 @@ namespace Vibro22
 
 
                     myBinaryWriter.Write((Int16)(iTraceDescriptorSize + iPadding2));            //total block size
-                    myBinaryWriter.Write(iSamplesToSave * 4);                         //data block size
-                    myBinaryWriter.Write(iSamplesToSave);                             //fixed
+                    myBinaryWriter.Write(iSamplesToSave * 4);                                  //data block size
+                    myBinaryWriter.Write(iSamplesToSave);                                      //fixed
 
                     // iSeg2FormatCode is an int, so this writes 4 bytes. With the block id, two
                     // sizes and the sample count this makes 16 bytes, and the two Int64 zeros
